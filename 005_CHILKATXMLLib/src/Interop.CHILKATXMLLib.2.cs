@@ -400,5 +400,7 @@ namespace CHILKATXMLLib {
         [return: MarshalAs(UnmanagedType.Interface)]
         [DispId(92)]
         public virtual extern ChilkatXml HttpPost([MarshalAs(UnmanagedType.BStr)] [In()] string url);
+
+        public virtual extern event _IChilkatXmlEvents_ParsePercentDoneEventHandler ParsePercentDone;
     }
 }

@@ -324,4 +324,18 @@ namespace CHILKATXMLLib
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		void ParsePercentDone([In] int percentDone);
 	}
+
+	[ComImport]
+	[Guid("2A401274-F2E0-462F-8DFC-50F8D8675718")]
+	[CoClass(typeof(ChilkatXmlClass))]
+	public interface ChilkatXml : IChilkatXml, _IChilkatXmlEvents_Event
+	{
+	}
+
+	[ComEventInterface(typeof(_IChilkatXmlEvents), typeof(_IChilkatXmlEvents_EventProvider))]
+	[TypeLibType(TypeLibTypeFlags.FHidden)]
+	public interface _IChilkatXmlEvents_Event
+	{
+		event _IChilkatXmlEvents_ParsePercentDoneEventHandler ParsePercentDone;
+	}
 }

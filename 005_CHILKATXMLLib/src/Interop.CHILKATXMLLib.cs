@@ -135,6 +135,12 @@ internal sealed partial class _IChilkatXmlEvents_EventProvider : _IChilkatXmlEve
         }
     }
 
+    event _IChilkatXmlEvents_ParsePercentDoneEventHandler _IChilkatXmlEvents_Event.ParsePercentDone
+    {
+        add { add_ParsePercentDone(value); }
+        remove { remove_ParsePercentDone(value); }
+    }
+
     public _IChilkatXmlEvents_EventProvider(object connectionPointContainer)
     {
         m_ConnectionPointContainer = (IConnectionPointContainer)connectionPointContainer;

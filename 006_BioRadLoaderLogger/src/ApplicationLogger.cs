@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace BioRadLoader.Logger
+namespace CommonLib
 {
   /// <summary>
   /// static class to be used with a default logger

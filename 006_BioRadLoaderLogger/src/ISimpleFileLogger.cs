@@ -1,4 +1,4 @@
-namespace BioRadLoader.Logger
+namespace CommonLib
 {
   /// <summary>
   /// simplifies the creation of different type of file loggers

@@ -1,6 +1,6 @@
 using System;
 
-namespace BioRadLoader.Logger
+namespace CommonLib
 {
   /// <summary>
   /// Implementations decide the level for the Log overloads; SimpleLoggerBase uses Information for

@@ -1,4 +1,4 @@
-namespace BioRadLoader.Logger
+namespace CommonLib
 {
   /// <summary>
   /// define the level of events that are going to be log

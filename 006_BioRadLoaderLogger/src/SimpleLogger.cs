@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace BioRadLoader.Logger
+namespace CommonLib
 {
   /// <summary>
   /// allows to open simple logs enabling logging different type of events

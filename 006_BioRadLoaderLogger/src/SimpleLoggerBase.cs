@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using System.Text;
 
-namespace BioRadLoader.Logger
+namespace CommonLib
 {
   /// <summary>
   /// base class that simplifies the logger creation 
