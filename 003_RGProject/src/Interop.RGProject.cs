@@ -105,7 +105,6 @@ namespace RGProject {
         }
         
         public void Dispose() {
-            this.Finalize();
             System.GC.SuppressFinalize(this);
         }
     }

@@ -48,6 +48,8 @@ namespace RGProject
 		/// </summary>
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(1610809391)]
 		public virtual extern void Quit([In] bool EndProcess = false);
+
+		public virtual extern event __clsApplication_ExperimentChangedEventHandler ExperimentChanged;
 	}
 
 	/// <summary>

@@ -1,12 +1,12 @@
 namespace RGProject
 {
-    using TalriTixLibrary;
+    using FarEdgeLibrary;
     using System;
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// Wrapper for the COM resource provider, which turns a path into a TalriTixLibrary XML object.
+    /// Wrapper for the COM resource provider, which turns a path into a FarEdgeLibrary XML object.
     /// </summary>
     [ComImport, ClassInterface(ClassInterfaceType.None), Guid("AC8BC4DB-9DB9-4CB6-B80D-F63C5FF2FD2A"), TypeLibType(2)]
     public class clsIRepResourceProviderClass : _clsIRepResourceProvider, clsIRepResourceProvider

@@ -1,6 +1,6 @@
 namespace RGProject
 {
-    using TalriTixLibrary;
+    using FarEdgeLibrary;
     using System;
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;

@@ -33,6 +33,6 @@ namespace RGProject
         public virtual extern clsTempCalPoints Clone();
         [return: MarshalAs(UnmanagedType.Interface)]
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x60020005)]
-        public virtual extern TalriTixLibrary.XML AsXML([In, MarshalAs(UnmanagedType.BStr)] string Name);
+        public virtual extern FarEdgeLibrary.XML AsXML([In, MarshalAs(UnmanagedType.BStr)] string Name);
     }
 }
