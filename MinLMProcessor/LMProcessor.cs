@@ -1,0 +1,12 @@
+using System;
+
+namespace MinLMProcessor
+{
+    public class LMProcessor
+    {
+        [Serializable]
+        public class ProcessingParams
+        {
+        }
+    }
+}
