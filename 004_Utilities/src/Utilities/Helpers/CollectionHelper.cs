@@ -39,4 +39,14 @@ namespace Utilities.Helpers {
       return result;
     }
   }
+
+  /// <summary>
+  /// Result of MergeCollections: first items with no match, second items with no match, and each
+  /// matched second item with its first item.
+  /// </summary>
+  public class MergeCollectionsInfo<TFirst, TSecond> {
+    public List<TFirst> ToAdd { get; set; }
+    public List<TSecond> ToDelete { get; set; }
+    public Dictionary<TSecond, TFirst> Equalled { get; set; }
+  }
 }

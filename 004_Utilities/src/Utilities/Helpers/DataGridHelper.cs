@@ -3,13 +3,13 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Microsoft.Windows.Controls;
-using Microsoft.Windows.Controls.Primitives;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace Utilities.Helpers
 {
     /// <summary>
-    /// Helpers that locate rows and cells of a WPF Toolkit DataGrid, scrolling them into view when
+    /// Helpers that locate rows and cells of a WPF DataGrid, scrolling them into view when
     /// their containers have not been generated yet.
     /// </summary>
     public static class DataGridHelper

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
-using Microsoft.Windows.Controls;
 
 namespace Utilities.Helpers {
     /*
@@ -136,7 +135,7 @@ namespace Utilities.Helpers {
                         if ((visual is ButtonBase) || (visual.GetVisualParent<ButtonBase>() != null)) {
                             return false;
                         }
-                        if (visual.GetVisualParent<Microsoft.Windows.Controls.DataGrid>() != null) {
+                        if (visual.GetVisualParent<DataGrid>() != null) {
                             return false;
                         }
                     }

@@ -52,9 +52,9 @@ namespace Utilities.Helpers
                 // GetProperty returns null for an unknown name, so a misspelled property throws a
                 // NullReferenceException here.
                 Type type = entityType.GetProperty(property).PropertyType;
-                // Primitive non-generic properties are used without a Convert node. Any other
-                // type, for example string, Nullable<int> or an enum, is converted to retType.
-                if (type.IsGenericType || !type.IsPrimitive) {
+                // A property whose type is not retType, for example an int read as object, is
+                // converted to retType.
+                if (type != retType) {
                     var key = Expression.Property(parameter, property);
                     body = Expression.Convert(key, retType);
                 } else {
@@ -69,8 +69,6 @@ namespace Utilities.Helpers
         }
 
         public static Expression<Func<TEntity, object>> BuildPropertyExpression<TEntity>(string property) {
-            // For a primitive property such as int, the body has no Convert to object, and
-            // Expression.Lambda fails because the body type does not match object.
             return (Expression<Func<TEntity, object>>) BuildPropertyExpression(property, typeof (TEntity), typeof (object));
         }
         public static Expression<Func<TEntity, T>> BuildPropertyExpression<TEntity, T>(string property)

@@ -55,9 +55,7 @@ namespace Utilities.Helpers
 
         public FileStorage CreateSibling(string name)
         {
-            // The path is combined here and again inside the generic overload, so the folder ends
-            // up at DataFolder/name/name.
-            return CreateSibling<FileStorage>(Path.Combine(DataFolder, name));
+            return CreateSibling<FileStorage>(name);
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
-using Microsoft.Windows.Controls;
+using System.Windows.Controls;
 
 namespace Utilities.Helpers
 {

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Security.AccessControl;
 using System.Security.Principal;
@@ -46,6 +47,19 @@ namespace Utilities.Helpers
             return formats.Where(format => format.Equals(dataFormatName))
                 .Select(format => (T) clipData.GetData(format))
                 .FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The program's own part of a data path: Company\Product, and \Version after it when
+        /// byVersion is set, from the attributes of the program's entry assembly.
+        /// </summary>
+        public static string DataPathTail(bool byVersion)
+        {
+            var assembly = Assembly.GetEntryAssembly();
+            var company = assembly.GetCustomAttribute<AssemblyCompanyAttribute>()?.Company ?? "";
+            var product = assembly.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? assembly.GetName().Name;
+            var tail = Path.Combine(company, product);
+            return byVersion ? Path.Combine(tail, assembly.GetName().Version.ToString()) : tail;
         }
 
         /// <summary>
@@ -124,7 +138,7 @@ namespace Utilities.Helpers
             // A value runs from "=" to the first ";" or the end of the string. Values therefore
             // must not contain whitespace or ";". Every match is replaced, and a missing name is
             // appended. Example: "a=1;b=2;" with a set to 5 gives "a=5;b=2;".
-            string pattern = String.Format(@"{0}\s*=\s*\S*?(;|\Z)+", paramName);
+            string pattern = String.Format(@"(?<=^|;)\s*{0}\s*=\s*\S*?(;|\Z)+", Regex.Escape(paramName));
             Regex rgx = new Regex(pattern);
             Match match = rgx.Match(parametersString);
 
@@ -142,7 +156,7 @@ namespace Utilities.Helpers
         /// <returns></returns>
         public static string GetParameterValue(string parametersString, string paramName)
         {
-            string pattern = String.Format(@"{0}\s*=\s*\S*?(;|\Z)+", paramName);
+            string pattern = String.Format(@"(?<=^|;)\s*{0}\s*=\s*\S*?(;|\Z)+", Regex.Escape(paramName));
             Regex rgx = new Regex(pattern);
             Match match = rgx.Match(parametersString);
 

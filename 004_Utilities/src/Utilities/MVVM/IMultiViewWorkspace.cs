@@ -14,6 +14,14 @@ namespace Utilities.MVVM
         ICommand CloseCommand { get; }
     }
 
+    /// <summary>
+    /// Workspace with a caption that its host can set, e.g. the menu item that created it.
+    /// </summary>
+    public interface IMultiViewWorkspace
+    {
+        string DisplayName { get; set; }
+    }
+
     public interface ICloseNotified
     {
         /// <summary>        

@@ -46,6 +46,7 @@ namespace Utilities.Menu
 				if (reader.LocalName.Equals("UserMenu"))
 				{
 					Name = reader.GetAttribute("DisplayName");
+					if (!reader.IsEmptyElement)
 					do
 					{
 						reader.Read();
@@ -167,11 +168,12 @@ namespace Utilities.Menu
 											menuGroup = menuGroups[itemsGroup.SystemName];
 										else
 										{
-											menuGroup = new UserMenuGroup() { DisplayName = itemsGroup.MenuCaption };
+											menuGroup = new UserMenuGroup() { DisplayName = itemsGroup.MenuCaption, ParentMenu = menu };
 											menuGroups.Add(itemsGroup.SystemName, menuGroup);
 											menu.Groups.Add(menuGroup);
 										}
 										menuGroup.SubGroups.Add(subMenu);
+										subMenu.ParentGroup = menuGroup;
 									}
 									foreach (IModuleFunction item in subItemsGroup.FunctionGroup)
 									{
@@ -181,6 +183,8 @@ namespace Utilities.Menu
 										if (functionItem != null)
 											subMenu.Items.Add(new UserMenuFunctionItem()
 											{
+												ParentGroup = subMenu,
+												FunctionName = functionItem.SystemName,
 												DisplayName = functionItem.MenuCaption,
 												MenuFunction = functionItem.Function,
 												LargeImageSource = functionItem.BigImage,

@@ -8,7 +8,6 @@ using System.Windows.Media.Imaging;
 using Utilities.MVVM;
 using CommonLib;
 using Utilities.ModuleStructure.Functions;
-using Utilities.WPFTools.Converters;
 using Utilities.Menu.Functions;
 
 namespace Utilities.Menu

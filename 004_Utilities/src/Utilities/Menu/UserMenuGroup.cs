@@ -79,7 +79,8 @@ namespace Utilities.Menu
                 DisplayName = reader.GetAttribute("DisplayName");
 
                 // Reads forward until the reader reaches a node named UserMenuGroup, meaning this
-                // group's end element.
+                // group's end element; a self-closed group has none and nothing to read.
+                if (!reader.IsEmptyElement)
                 do
                 {
                     reader.Read();

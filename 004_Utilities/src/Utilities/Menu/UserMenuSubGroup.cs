@@ -54,6 +54,7 @@ namespace Utilities.Menu
 			{
 				Items.Clear();
 				DisplayName = reader.GetAttribute("DisplayName");
+				if (!reader.IsEmptyElement)
 				do
 				{
 					reader.Read();

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.Linq.Expressions;
 using CommonLib;
 using Utilities.XmlParsing;
-using Utilities.ModuleStructure.Data;
 
 namespace Utilities.ModuleStructure
 {

@@ -7,7 +7,6 @@ using System.Text;
 using CommonLib;
 using Utilities.Extensions;
 using Utilities.ModuleStructure.Modules;
-using Utilities.ModuleStructure.Data;
 using Utilities.XmlParsing;
 
 namespace Utilities.ModuleStructure

@@ -21,6 +21,7 @@ namespace Utilities.XmlParsing
             if (reader.LocalName.Equals(tagGroup))
             {
                 onStartGroupRead?.Invoke();
+                if (!reader.IsEmptyElement)
                 do
                 {
                     reader.Read();

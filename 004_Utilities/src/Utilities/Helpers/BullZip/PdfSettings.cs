@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Security.Principal;
 using System.Text;
 using CommonLib;
-using CommonLib.UtilClasses;
 
 
 namespace Utilities.Helpers.BullZip

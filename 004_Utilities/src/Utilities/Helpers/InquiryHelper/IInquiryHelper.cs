@@ -1,5 +1,4 @@
 using System.Timers;
-using Utilities.Threading;
 
 namespace Utilities.Helpers.InquiryHelper
 {
