@@ -492,10 +492,10 @@ namespace KeysManager
                         }
                         else
                         {
-                            System.Console.WriteLine(String.Format("Ошибка {1}- {0}", sd.LastResponse, sd.LastResponseCode));
+                            ConsoleWriteLine(String.Format("Ошибка {1}- {0}", sd.LastResponse, sd.LastResponseCode));
                         }
                         sd.Close();
-                        System.Console.WriteLine("Ключ закрыт");
+                        ConsoleWriteLine("Ключ закрыт");
                     }
                     catch (Exception e)
                     {
