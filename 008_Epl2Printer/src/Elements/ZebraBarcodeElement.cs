@@ -10,8 +10,8 @@ namespace Epl2Printer.Elements
         {
             X = 0;
             Y = 0;
-            Rotation = ElementRotation.N;
-            Type = BarcodeType.UPCA;
+            Rotation = ElementRotation.NO_ROTATION;
+            Type = BarcodeType.UPC_A;
             NarrowBarWidth = 2;
             WideBarWidth = 4;
             Height = 20;
@@ -43,13 +43,13 @@ namespace Epl2Printer.Elements
                 int len = 0;
                 switch (Type)
                 {
-                    case BarcodeType.UPCA:
+                    case BarcodeType.UPC_A:
                         len = Data.Length * 11 * NarrowBarWidth; break; //rough estimates
-                    case BarcodeType.UPCE_0:
-                    case BarcodeType.UPCE_1:
+                    case BarcodeType.UPC_E:
+                    case BarcodeType.UPC_E_2_digit_addon:
                         len = Data.Length * 11 * NarrowBarWidth; break; //rough estimates
 
-                    case BarcodeType.UPCE_Add5:
+                    case BarcodeType.UPC_E_5_digit_addon:
                          len = Data.Length * 11 * NarrowBarWidth/2; break; //rough estimates
                 }
                 return len;

@@ -23,8 +23,8 @@ namespace Epl2Printer.Elements
         {
             X = 0;
 	        Y =0;
-	        Rotation = ElementRotation.N;
-	        Font = StandardFont.SWI_20;
+	        Rotation = ElementRotation.NO_ROTATION;
+	        Font = StandardFont.NORMAL;
 	        VerticalMultiplier = 1;
 	        HorizontalMultiplier = 1;
 	        IsReverse = false;
@@ -45,8 +45,7 @@ namespace Epl2Printer.Elements
         
         #region Abstract properties
         /// <summary>
-        /// Height in dots of one character at multiplier 1; a font not listed gives 0. The
-        /// multipliers are not applied.
+        /// Height in dots of the font times the vertical multiplier; a font not listed gives 0.
         /// </summary>
         public override int Height
         {
@@ -55,19 +54,19 @@ namespace Epl2Printer.Elements
                 int height = 0;
                 switch (Font)
                 {
-                    case StandardFont.VIP_24_48: height = 48; break;
-                    case StandardFont.CAR_12_24: height = 24; break;
-                    case StandardFont.SWI_20:    height = 20; break;
-                    case StandardFont.PSC_1_16:  height = 16; break;
-                    case StandardFont.ZEB_12:    height = 12; break;
+                    case StandardFont.LARGEST:   height = 48; break;
+                    case StandardFont.LARGE:     height = 24; break;
+                    case StandardFont.NORMAL:    height = 20; break;
+                    case StandardFont.SMALL:     height = 16; break;
+                    case StandardFont.SMALLEST:  height = 12; break;
                 }
-                return height;
+                return height * VerticalMultiplier;
             }
         }
 
         /// <summary>
-        /// Width in dots of one character at multiplier 1, not of the whole text; a font not listed
-        /// gives 0.
+        /// Width in dots of the whole text: one character's width times the horizontal multiplier
+        /// and the number of characters; a font not listed gives 0.
         /// </summary>
         public override int Width
         {
@@ -76,13 +75,13 @@ namespace Epl2Printer.Elements
                 int width = 0;
                 switch (Font)
                 {
-                    case StandardFont.VIP_24_48: width = 32; break;
-                    case StandardFont.CAR_12_24: width = 14; break;
-                    case StandardFont.SWI_20:    width = 12; break;
-                    case StandardFont.PSC_1_16:  width = 10; break;
-                    case StandardFont.ZEB_12:    width = 8; break;
+                    case StandardFont.LARGEST:   width = 32; break;
+                    case StandardFont.LARGE:     width = 14; break;
+                    case StandardFont.NORMAL:    width = 12; break;
+                    case StandardFont.SMALL:     width = 10; break;
+                    case StandardFont.SMALLEST:  width = 8; break;
                 }
-                return width;
+                return width * HorizontalMultiplier * (Data?.Length ?? 0);
             }
         }
         #endregion

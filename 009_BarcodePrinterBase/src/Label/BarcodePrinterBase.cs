@@ -50,14 +50,15 @@ namespace BarcodePrinterBase.Label
                         case LabelPosition.Center: builder.AtCenter(); break;
                         case LabelPosition.HorizontalCenter: builder.AtHorizontalCenter(); break;
                         case LabelPosition.VerticalCenter: builder.AtVerticalCenter(); break;
-                        // For line kinds X and Y hold offsets stored by AtLine, not coordinates.
-                        // Example: previous element at Y 40 with height 30 and offsets (0, 5)
-                        // gives Y 75, with X equal to the previous X.
-                        case LabelPosition.NextLine: builder.AtNextLine(item.Key.X, item.Key.Y); break;
-                        case LabelPosition.PrevLine: builder.AtPrevLine(item.Key.X, item.Key.Y); break;
-                        // Fill sets X and Y to 0 and takes the full label size. Only
-                        // ILabelElementEx elements are changed; others keep their values.
-                        case LabelPosition.Fill: builder.At(0, 0, builder.Height, builder.Width); break;
+                        // Line kinds take the offsets stored by AtLine. Example: previous element
+                        // at Y 40 with height 30 and offsets (0, 5) gives Y 75, with X equal to the
+                        // previous X.
+                        case LabelPosition.NextLine: builder.AtNextLine(lineOffsets[item.Key].X, lineOffsets[item.Key].Y); break;
+                        case LabelPosition.PrevLine: builder.AtPrevLine(lineOffsets[item.Key].X, lineOffsets[item.Key].Y); break;
+                        // Fill keeps the margin held in X and Y on every side and takes the rest of
+                        // the label. Only ILabelElementEx elements are changed; others keep their
+                        // values.
+                        case LabelPosition.Fill: builder.At(item.Key.X, item.Key.Y, builder.Height - 2 * item.Key.Y, builder.Width - 2 * item.Key.X); break;
                     }
                 }
                 return builder.Elements;
@@ -125,15 +126,14 @@ namespace BarcodePrinterBase.Label
             public LabelExpresionBuilder AtNextLine(int xOffset, int yOffset) { return AtLine(xOffset, yOffset, LabelPosition.NextLine); }
 
             /// <summary>
-            /// Overwrites X and Y with offsets, which become coordinates only during GetElements.
+            /// Stores the offsets apart from X and Y, so that every GetElements starts from them.
             /// </summary>
             private LabelExpresionBuilder AtLine(int xOffset, int yOffset, LabelPosition pos)
             {
                 if (lastElement != null)
                 {
                     elements[lastElement] = pos;
-                    lastElement.X = xOffset;
-                    lastElement.Y = yOffset;
+                    lineOffsets[lastElement] = new Point(xOffset, yOffset);
                 }
                 return this;
             }
@@ -181,6 +181,8 @@ namespace BarcodePrinterBase.Label
             /// Keyed by element reference; the value says how the element is placed at replay.
             /// </summary>
             protected readonly Dictionary<ILabelElement, LabelPosition> elements = new Dictionary<ILabelElement, LabelPosition>();
+
+            private readonly Dictionary<ILabelElement, Point> lineOffsets = new Dictionary<ILabelElement, Point>();
 
             protected LabelExpresionBuilder() { }
 
@@ -548,5 +550,13 @@ namespace BarcodePrinterBase.Label
             SMALL = 2,
             SMALLEST = 1
         };
+        /// <summary>
+        /// The first parameter of EPL2's character set command (I p1,p2,p3): 8-bit data, so that
+        /// code pages such as C (Windows 1251) can be selected.
+        /// </summary>
+        public enum AlfabetCode
+        {
+            Latin9 = 8
+        }
     }
 }
