@@ -49,6 +49,8 @@ namespace Epl2Printer.Tests
         public void PrintTestPage_sends_the_character_set_then_the_label_and_labels_go_out_in_code_page_1251()
         {
             var printer = new LabelPrinter();
+            // The character-set job has no line end; each label job starts with 008's "\n" and
+            // ends its lines with Mono's NewLine, "\n".
             string expected = "I8,C,001" + "\nN\nX0,0,1,812,406\nA15,193,0,3,1,1,N,\"LabelCapture\"\nB15,213,0,UA0,2,4,20,B,\"12345678\"\nP1\n"
                 + "\nN\nA10,10,0,3,1,1,N,\"Проба\"\nP1\n";
             byte[] bytes = Encoding.GetEncoding(1251).GetBytes(expected);
