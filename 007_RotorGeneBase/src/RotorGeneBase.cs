@@ -571,10 +571,18 @@ namespace RotorGeneBase
                 {
                     if (sample.Type != E_SampleType.Empty)
                     {
-                        // The continue comes before MoveNext, so readings advance only for samples
-                        // that have a matching point.
+                        // Readings advance for every non-empty sample, also for one without a
+                        // matching point, so later samples keep their own readings.
                         if (!pointsDict.ContainsKey(sample.TubePosition)) //if there is no point in predefined list of points
+                        {
+                            foreach (string channelName in namesOfChannels)
+                            {
+                                List<Reading>.Enumerator skipped = channelNameEnums[channelName];
+                                skipped.MoveNext();
+                                channelNameEnums[channelName] = skipped;
+                            }
                             continue;
+                        }
                         PointInfo point = pointsDict[sample.TubePosition];
                         if (sample.Color != null)
                             point.Color = ConvertColorFromRotorGeneFormat((int)sample.Color);
@@ -684,7 +692,7 @@ namespace RotorGeneBase
             }
             finally
             {
-                if (string.IsNullOrEmpty(tempFileName) && File.Exists(tempFileName))
+                if (!string.IsNullOrEmpty(tempFileName) && File.Exists(tempFileName))
                     File.Delete(tempFileName);
             }
 
