@@ -14,25 +14,19 @@ using System.Windows.Forms;
 using BioRad.Common;
 using BioRad.Common.DiagnosticsLogger;
 using BioRad.Common.Enumeration;
-using BioRad.Common.Xml;
 using BioRad.Persistence;
-using BioRad.PCR.Data;
 using BioRad.PCR.Analysis;
 using BioRad.PCR.Data.ExperimentalData2;
 using BioRad.PCR.Data.ExperimentalDataNS;
 using BioRad.PCR.Data.PlateSetups;
 using BioRad.PCR.Machine;
 using BioRad.PCR.RunControl;
-using BioRad.PCR.UserControls.Analysis;
-using BioRad.PCR.UserControls.WellCellType;
 using BioRad.WinCE.PCR.InstrumentData;
 using CalculationLib;
 using DeviceDriverLib.RunInfos;
 using BioRad.WinCE.PCR.RemoteCommands;
-using BioRad.WinCE.Persistence;
 using Cfx96DriverLoader.Emulation;
 using Cfx96DriverLoader.DataExchange;
-using Point = BioRad.Math.Point;
 
 namespace Cfx96DriverLoader
 {
@@ -63,7 +57,7 @@ namespace Cfx96DriverLoader
 
         public BioRadCfx96DriverLoader()
         {
-            CommonLib.ApplicationLogger.Initialize(CommonLib.LogLevel.Warn);
+            CommonLib.ApplicationLogger.Initialize(CommonLib.LogLevel.Warning);
         }
 
         public override object InitializeLifetimeService()
@@ -91,8 +85,6 @@ namespace Cfx96DriverLoader
 
             try
             {
-                // Sets global flag on CFX96 simulation
-                ConfigurationSettings.AppSettings["simulation"] = (isInEmulationMode ? "true" : null);
                 _isInEmulationMode = isInEmulationMode;
                 if (_isInEmulationMode)
                 {
@@ -269,17 +261,17 @@ namespace Cfx96DriverLoader
             // Check device state before start
             if (instrumentParameters.Machine.IsRunningProtocol)
             {
-                return MessagesRes.BlockRunningProtocol;
+                return String.Format(MessagesRes.BlockRunningProtocol, instrumentParameters.Machine.DisplayableName);
             }
 
             if (instrumentParameters.Machine.IsCalibrating)
             {
-                return MessagesRes.BlockRecalibrating;
+                return String.Format(MessagesRes.BlockRecalibrating, instrumentParameters.Machine.DisplayableName);
             }
 
             if (instrumentParameters.Machine.IsSynchronizing)
             {
-                return MessagesRes.BlockSynchronizing;
+                return String.Format(MessagesRes.BlockSynchronizing, instrumentParameters.Machine.DisplayableName);
             }
             
             // Self-test error numbers are read only when status is present and, for a MiniOpticon
@@ -717,12 +709,12 @@ namespace Cfx96DriverLoader
             var wellInfos = info.Points.ToDictionary(p => p.Position);
 
             // Every well position of the geometry is created, 96 wells for a 96-well plate;
-            // positions with no point get a null sample name.
+            // positions with no point get a null sample name. Point positions count from 1.
             for (int index = 0; index < plateSetup.Geometry.WellCount; index++)
             {
                 string sampleName = null;
                 PointInfo pointInfo;
-                if (wellInfos.TryGetValue(index, out pointInfo))
+                if (wellInfos.TryGetValue(index + 1, out pointInfo))
                 {
                     sampleName = pointInfo.Name;
                 }
@@ -746,10 +738,10 @@ namespace Cfx96DriverLoader
                 foreach (Fluorophor fluor in experiment.Fluors)
                 {
                     // Each well gets one sample per fluor of every experiment, with the sample id
-                    // set to the well position. For example, well 5 with two fluors gets two
-                    // samples with id "5".
+                    // set to the sample name. For example, a well with two fluors gets two
+                    // samples named after its point.
                     WellSample wellSample = plateSetup.CreateWellSample(1, fluor, well.OldWellIndex, well.PlateIndex, PlateSetupConventions.SampleType.Unknown);
-                    wellSample.SampleId = position.ToString();
+                    wellSample.SampleId = sampleName;
                     well.AddWellSample(wellSample);
                 }
                 experiment.AddWell(well);
@@ -849,7 +841,7 @@ namespace Cfx96DriverLoader
 
             bool isSimulation = false;
 
-            if (ConfigurationManager.AppSettings["simulation"] != null)
+            if (_isInEmulationMode)
             {
                  isSimulation = true;
             }
@@ -1120,7 +1112,7 @@ namespace Cfx96DriverLoader
         #region Simulation update
         private void MaybeUpdateEmulation(bool waitForUpdate)
         {
-            if (ConfigurationManager.AppSettings["simulation"] != null)
+            if (_isInEmulationMode)
             {
                 string[] paths = new string[] {
                     Path.Combine(ApplicationPath.SimulatedConnectedInstrumentsFolderPath(), ApplicationPath.MiniOpticonConnectedInstrumentsFilename()),
@@ -1180,69 +1172,6 @@ namespace Cfx96DriverLoader
 
 
         #region Update experiment at edit
-        /// <summary>
-        /// Updates sample names and view settings of the data file.
-        /// </summary>
-        public void UpdateDataFileForOpen(string filePath, List<DTMPosition> usingPositions)
-        {
-            ExperimentalData2 experimentalData = OpenFile<ExperimentalData2>(filePath);
-            PlateSetup2 mjPlateSetup = experimentalData.PlateSetup2Data;
-            List<int> positions = new List<int>();
-            List<int> fluors = new List<int>();
-            if (mjPlateSetup != null)
-            {
-                for (int plateIndex = 0; plateIndex < mjPlateSetup.WellsCount; plateIndex++)
-                {
-                    // A position with no entry in usingPositions gets an empty sample name and is
-                    // left out of the selection.
-                    DTMPosition dtmPosition = usingPositions.FirstOrDefault(o => o.Key == plateIndex);
-                    string fullSampleName = "";
-                    if (dtmPosition != null)
-                    {
-                        positions.Add(plateIndex);
-                        
-                        // FullId takes priority over ReagentName as the sample name.
-                        if (dtmPosition.FullId != null)
-                            fullSampleName = dtmPosition.FullId;
-                        else if (dtmPosition.ReagentName != null)
-                            fullSampleName = dtmPosition.ReagentName;
-                    }
-                    mjPlateSetup.SetSampleCondition(new List<int>() { plateIndex }, fullSampleName, false);
-                }
-
-                fluors = mjPlateSetup.Fluors.Select(o => o.FluorId).ToList();
-            }
-
-            PersistableData controls = new PersistableData();
-            {
-
-                PersistableData viewSettings = new PersistableData();
-                {
-                    AnalysisPlateControlViewSettings controlViewSettings = new AnalysisPlateControlViewSettings(WellCellTextType.WellCellFluorophorAndText);
-                    // These keys are control paths read by the analysis UI when it loads the file;
-                    // a changed string stops that view from picking up the setting.
-                    viewSettings.Add("m_PlateControl..m_LowerQuadrantsSplitContainer..m_MainSplitContainer.m_QuantitationPanel.m_QuantitationTabPage.m_MainTabControl.m_AnalysisTabs.DataAnalysisForm.", controlViewSettings);
-                    viewSettings.Add("m_PlateControl..m_LowerQuadrantsSplitContainer..m_MainSplitContainer.m_FsdPanel.m_FsdTabPage.m_TabControlForRemovedTabs.m_AnalysisTabs.DataAnalysisForm.", controlViewSettings);
-                    viewSettings.Add("m_AnalysisPlateControl..m_LowerQuadrantsSplitContainer..m_MainSplitContainer.m_MeltCurvePanel.m_MeltCurveTabPage.m_TabControlForRemovedTabs.m_AnalysisTabs.DataAnalysisForm.", controlViewSettings);
-                    viewSettings.Add("m_PlateControl..m_ControlPanelSplitContainer..m_MainSplitContainer.m_EndPointPanel.m_EndPointTabPage.m_MainTabControl.m_AnalysisTabs.DataAnalysisForm.", controlViewSettings);
-                    viewSettings.Add("m_PlateControl..m_LowerVerticalSplitContainer..m_MainHorizontalSplitContainer.allelicDiscriminationPanel1.m_AllelicDiscriminationTabPage.m_MainTabControl.m_AnalysisTabs.DataAnalysisForm.", controlViewSettings);
-                    viewSettings.Add("m_PlateControl..m_LeftSplitContainer..m_MainSplitContainer.M_QCAnalysisPanel.m_QCTabPage.m_MainTabControl.m_AnalysisTabs.DataAnalysisForm.", controlViewSettings);
-                    controls.Add("controls", viewSettings);
-
-                    FluorWellSelection FluorWellSelection = new FluorWellSelection(positions, fluors);
-                    {
-                        AnalysisSelection analysisSelection = new AnalysisSelection(FluorWellSelection, new GeneConditionSelection());
-                        analysisSelection.ReplaceWellSelections(positions);
-                        controls.Add("selections", analysisSelection);
-
-                        experimentalData.SetViewSettings(controls);
-                        // The file is rewritten in place with the new sample names and view
-                        // settings.
-                        experimentalData.WriteExperimentalData();
-                    }
-                }
-            }
-        }
     
         public DataAnalysisEngine LoadDataFile(string fileName)
         {

@@ -5,20 +5,13 @@ namespace Cfx96DriverLoader
 
     using BioRad.Common;
     using BioRad.Common.DiagnosticsLogger;
-    using BioRad.Math;
     using BioRad.PCR.Analysis;
-    using BioRad.PCR.Analysis.DataProviders;
     using BioRad.PCR.Data.ExperimentalData2;
     using BioRad.PCR.Data.ExperimentalDataNS;
-    using BioRad.PCR.DataStructure;
     using BioRad.PCR.Machine;
     using BioRad.PCR.RunControl;
-    using BioRad.PCR.UserControls;
     using BioRad.Persistence;
     using BioRad.UserManagement;
-    using BioRad.WinCE.Persistence;
-    using BioRad.WinCE.Persistence.SystemLocalized;
-    using BioRad.WinCE.Utilities;
     using System.Windows.Forms;
 
 

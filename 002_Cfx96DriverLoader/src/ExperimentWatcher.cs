@@ -1,11 +1,9 @@
 using BioRad.Common;
 using BioRad.Common.DiagnosticsLogger;
 using BioRad.Common.Enumeration;
-using BioRad.Common.ExecutableObject;
 using BioRad.PCR.Analysis;
 using BioRad.PCR.Analysis.CoreAnalysisEngine;
 using BioRad.PCR.Data.ExperimentalData2;
-using BioRad.PCR.Data.ExperimentalDataNS.DataAnalysisControl;
 using BioRad.PCR.Glob;
 using BioRad.PCR.Machine;
 using BioRad.PCR.RunControl;
