@@ -434,7 +434,16 @@ namespace Cfx96
         /// <summary>
         /// Получает или задает ориентацию программы открытия файла результатов прибора по умолчанию
         /// </summary>
-        public Orientation DefaultDeviceTaskOrientation { get; set; }
+        public Orientation DefaultDeviceTaskOrientation
+        {
+            get { return (Orientation)_defaultDeviceTaskOrientation; }
+            set { _defaultDeviceTaskOrientation = (int)value; }
+        }
+
+        /// <summary>
+        /// Held as int, so that the class loads where WPF is absent
+        /// </summary>
+        private int _defaultDeviceTaskOrientation;
 
         /// <summary>
         /// Возвращает или задает значение заводского номера ПЦР-амплификатора
@@ -566,10 +575,8 @@ namespace Cfx96
                 catch (Exception ex)
                 {
                     ApplicationLogger.Log(ex);
-                    // The error box is shown through the application dispatcher so it runs on the
-                    // UI thread. It appears before the exception is thrown.
-                    Application.Current.Dispatcher.Invoke(new Func<string, MessageDialogResult>(MessageDialog.ShowError),
-                                                           DispatcherPriority.Normal, Properties.Resources.BadResultFileError);
+                    // The error box appears before the exception is thrown.
+                    ShowBadResultFileError();
                     throw new BioRadCfx96Exception(Properties.Resources.BadResultFileError, ex);
                 }
 
@@ -680,6 +687,16 @@ namespace Cfx96
         }
 
         /// <summary>
+        /// Показывает ошибку файла результатов через диспетчер приложения, так что окно открывается в
+        /// потоке интерфейса
+        /// </summary>
+        private static void ShowBadResultFileError()
+        {
+            Application.Current.Dispatcher.Invoke(new Func<string, MessageDialogResult>(MessageDialog.ShowError),
+                                                   DispatcherPriority.Normal, Properties.Resources.BadResultFileError);
+        }
+
+        /// <summary>
         /// Создает в отладочном режиме информацию о записанном прогонe для просмотра результатов через интерфейс драйвера
         /// </summary>
         /// <param name="data">Данные результата прогона, полученных от прибора</param>
@@ -783,7 +800,7 @@ namespace Cfx96
                         if (File.Exists(analysisTemplateZipPath))
                         {
                             File.Delete(analysisTemplateZipPath);
-                            analysisTemplateZipPath = string.Format("{0}{1}{2}", Path.GetDirectoryName(analysisTemplateZipPath), Path.GetFileNameWithoutExtension(analysisTemplateZipPath), Path.GetExtension(entry.Name));
+                            analysisTemplateZipPath = Path.Combine(Path.GetDirectoryName(analysisTemplateZipPath), Path.GetFileNameWithoutExtension(analysisTemplateZipPath) + Path.GetExtension(entry.Name));
                             if (File.Exists(analysisTemplateZipPath))
                             {
                                 File.Delete(analysisTemplateZipPath);
@@ -806,7 +823,7 @@ namespace Cfx96
                         if (File.Exists(analisysRunProtocolZipPath))
                         {
                             File.Delete(analisysRunProtocolZipPath);
-                            analisysRunProtocolZipPath = string.Format("{0}{1}{2}", Path.GetDirectoryName(analisysRunProtocolZipPath), Path.GetFileNameWithoutExtension(analisysRunProtocolZipPath), Path.GetExtension(entry2.Name));
+                            analisysRunProtocolZipPath = Path.Combine(Path.GetDirectoryName(analisysRunProtocolZipPath), Path.GetFileNameWithoutExtension(analisysRunProtocolZipPath) + Path.GetExtension(entry2.Name));
                             if (File.Exists(analisysRunProtocolZipPath))
                             {
                                 File.Delete(analisysRunProtocolZipPath);
@@ -827,6 +844,7 @@ namespace Cfx96
                 
                 try
                 {
+                    _currentRun = plateInfo;
                     jobId = Loader.StartRun(plateInfo, analysisTemplateZipPath, analisysRunProtocolZipPath, pathToResults);
                     // Null from the loader means the run started. An empty string means the device
                     // is busy or in emulation, and the run is reported as finished. Any other text
@@ -858,7 +876,7 @@ namespace Cfx96
                 catch (Exception ex)
                 {
                     var exception = new UnknownException(ex);
-                    RaiseRunFinished(plateInfo, DeviceResultStatus.Completed);
+                    RaiseRunFinished(plateInfo, DeviceResultStatus.Failed);
                     return false;
                 }
                

@@ -9,7 +9,7 @@ namespace Cfx96.AnalisysTemplate
   public partial class viewBioRadCfx96AnalisysTemplate : UserControl
   {
     /// <summary>
-    /// Code-behind only; the buttons have no Click handlers attached here.
+    /// Code-behind only; the buttons run the view model's commands through their bindings.
     /// </summary>
     public viewBioRadCfx96AnalisysTemplate()
     {

@@ -1,5 +1,4 @@
 using System.Windows;
-using Cfx96.FileData;
 using DeviceDriverLib;
 using Utilities.MVVM;
 
