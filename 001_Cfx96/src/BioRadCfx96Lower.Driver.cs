@@ -21,7 +21,9 @@ namespace Cfx96
         /// </summary>
         private void LoadDriver()
         {
-            _driverDomain = AppDomain.CreateDomain("BioRadCfx96Driver", null, new AppDomainSetup { ApplicationBase = Path.GetFullPath(_bioRadPath) });
+            // A folder from the settings may be relative to the folder the program starts in.
+            _bioRadPath = Path.GetFullPath(_bioRadPath);
+            _driverDomain = AppDomain.CreateDomain("BioRadCfx96Driver", null, new AppDomainSetup { ApplicationBase = _bioRadPath });
             _driverLoader = (BioRadCfx96DriverLoader)_driverDomain.CreateInstanceAndUnwrap(typeof(BioRadCfx96DriverLoader).Assembly.FullName, typeof(BioRadCfx96DriverLoader).FullName);
 
             // The monitor lives in this domain and receives the loader's events across the boundary.

@@ -42,7 +42,7 @@ namespace Cfx96.Tests
         public Cfx96Host()
         {
             Directory.CreateDirectory(Folder);
-            Properties.Settings.Default.BioRadPath = AppDomain.CurrentDomain.BaseDirectory;
+            Properties.Settings.Default["BioRadPath"] = AppDomain.CurrentDomain.BaseDirectory;
             Driver = new Cfx96Driver();
             Driver.RunStarted += () => Add("RunStarted");
             Driver.RunFinished += (driver, info, status) => Add("RunFinished " + status + (info == Run ? "" : " of another run"));
@@ -121,7 +121,7 @@ namespace Cfx96.Tests
         [Fact]
         public void InitializeWithoutBioRadsFolderFails()
         {
-            Properties.Settings.Default.BioRadPath = Path.Combine(host.Folder, "none");
+            Properties.Settings.Default["BioRadPath"] = Path.Combine(host.Folder, "none");
             var driver = new BioRadCfx96Lower();
             try
             {
@@ -130,7 +130,7 @@ namespace Cfx96.Tests
             }
             finally
             {
-                Properties.Settings.Default.BioRadPath = AppDomain.CurrentDomain.BaseDirectory;
+                Properties.Settings.Default["BioRadPath"] = AppDomain.CurrentDomain.BaseDirectory;
             }
         }
 

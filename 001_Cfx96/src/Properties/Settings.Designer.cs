@@ -15,17 +15,14 @@ namespace Cfx96.Properties {
         
         /// <summary>
         ///   The folder of Bio-Rad's software when it is not installed where the driver looks first;
-        ///   the program's .config sets it (userSettings, Cfx96.Properties.Settings).
+        ///   the program's .config sets it (applicationSettings, Cfx96.Properties.Settings).
         /// </summary>
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string BioRadPath {
             get {
                 return ((string)(this["BioRadPath"]));
-            }
-            set {
-                this["BioRadPath"] = value;
             }
         }
     }
