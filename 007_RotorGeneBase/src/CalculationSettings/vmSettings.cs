@@ -1,4 +1,5 @@
 using DeviceDriverLib;
+using RotorGeneBase.XmlParsing;
 using Utilities.MVVM;
 
 namespace RotorGeneBase.CalculationSettings
@@ -14,13 +15,18 @@ namespace RotorGeneBase.CalculationSettings
 			}
 			// Null leaves the current settings unchanged. Text without normalisation settings gives
 			// the defaults and IsDefaultSettings becomes true; nothing here sets it back to false.
+			// The shown settings always hold normalisation settings, for the view to edit.
 			set
 			{
 				if (value != null)
 				{
-					Settings = new CalculationSettings(value);
-					if (Settings.NormalisationSettings == null)
+					var read = new CalculationSettings(value);
+					if (read.NormalisationSettings == null)
+					{
 						isDefaultSettings = true;
+						read.NormalisationSettings = new NormalisationSettings();
+					}
+					Settings = read;
 				}
 			}
 		}
@@ -33,7 +39,7 @@ namespace RotorGeneBase.CalculationSettings
 			}
 		}
 
-		private CalculationSettings settings = new CalculationSettings(null);
+		private CalculationSettings settings = new CalculationSettings(null) { NormalisationSettings = new NormalisationSettings() };
 
 		public CalculationSettings Settings
 		{
