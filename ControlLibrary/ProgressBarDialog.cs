@@ -26,7 +26,6 @@ namespace ControlLibrary.Popups
                 _levels = new StackPanel { Margin = new Thickness(12) };
                 _window = new Window
                 {
-                    Title = title,
                     Content = _levels,
                     Width = 420,
                     SizeToContent = SizeToContent.Height,

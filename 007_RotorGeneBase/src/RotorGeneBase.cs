@@ -572,22 +572,15 @@ namespace RotorGeneBase
                     if (sample.Type != E_SampleType.Empty)
                     {
                         // Readings advance for every non-empty sample, also for one without a
-                        // matching point, so later samples keep their own readings.
-                        if (!pointsDict.ContainsKey(sample.TubePosition)) //if there is no point in predefined list of points
+                        // matching point in the predefined list, so later samples keep their own readings.
+                        PointInfo point;
+                        if (pointsDict.TryGetValue(sample.TubePosition, out point))
                         {
-                            foreach (string channelName in namesOfChannels)
-                            {
-                                List<Reading>.Enumerator skipped = channelNameEnums[channelName];
-                                skipped.MoveNext();
-                                channelNameEnums[channelName] = skipped;
-                            }
-                            continue;
+                            if (sample.Color != null)
+                                point.Color = ConvertColorFromRotorGeneFormat((int)sample.Color);
+                            // Replaces any earlier results for this point.
+                            point.PointResults = new PointContext();
                         }
-                        PointInfo point = pointsDict[sample.TubePosition];
-                        if (sample.Color != null)
-                            point.Color = ConvertColorFromRotorGeneFormat((int)sample.Color);
-                        // Replaces any earlier results for this point.
-                        point.PointResults = new PointContext();
                         foreach (string channelName in namesOfChannels)
                         {
                             ChannelContext channelContext = new ChannelContext();
@@ -598,7 +591,8 @@ namespace RotorGeneBase
                                 if (e.Current != null)
                                     channelContext.Values.Add("FluorescenceValues", e.Current.Values.ToArray());
                             channelNameEnums[channelName] = e;
-                            point.PointResults.Channels.Add(channelName, channelContext);
+                            if (point != null)
+                                point.PointResults.Channels.Add(channelName, channelContext);
                         }
                     }
                 }

@@ -50,9 +50,7 @@ class Program
         driver.CreateSourceData(source, results);
         driver.FillSrcRunResults(source, run);
         Console.WriteLine("raw results in {0}, threshold {1}", source, string.Join(", ", ((Dictionary<string, double>)run.RunValues["Threashold"]).Select(o => o.Key + " " + o.Value)));
-        foreach (PointInfo point in run.Points)
-            Console.WriteLine("  {0} {1}: {2}", point.Position, point.Name, string.Join(", ", point.PointResults.Channels.Select(o =>
-                o.Key + " " + Readings((double[])o.Value.Values["FluorescenceValues"]))));
+        PrintReadings(run.Points);
 
         var settings = new MethodicProcessingSettings { Id = 1, SrcDataFolderPath = source };
         settings.Positions.AddRange(run.Points.Select(o => o.Position));
@@ -87,9 +85,7 @@ class Program
         RunInfo info = driver.CreateDebuggerRunInfo();
         driver.FillSrcRunResults(source, info);
         Console.WriteLine("raw results in {0}:", source);
-        foreach (PointInfo point in info.Points)
-            Console.WriteLine("  {0} {1}: {2}", point.Position, point.Name, string.Join(", ", point.PointResults.Channels.Select(o =>
-                o.Key + " " + Readings((double[])o.Value.Values["FluorescenceValues"]))));
+        PrintReadings(info.Points);
 
         driver.ExternalEditPrepared += device => Console.WriteLine("ExternalEditPrepared");
         driver.ExternalEditFinished += (device, context) => Console.WriteLine("ExternalEditFinished");
@@ -109,9 +105,14 @@ class Program
         driver.Dispose();
     }
 
-    static string Readings(double[] values)
+    static void PrintReadings(IEnumerable<PointInfo> points)
     {
-        return values.Length + " readings " + values.First().ToString("0.##") + " .. " + values.Last().ToString("0.##");
+        foreach (PointInfo point in points)
+            Console.WriteLine("  {0} {1}: {2}", point.Position, point.Name, string.Join(", ", point.PointResults.Channels.Select(o =>
+            {
+                var values = (double[])o.Value.Values["FluorescenceValues"];
+                return o.Key + " " + values.Length + " readings " + values.First().ToString("0.##") + " .. " + values.Last().ToString("0.##");
+            })));
     }
 
     static void Describe(DeviceModel driver)

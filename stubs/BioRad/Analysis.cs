@@ -131,14 +131,14 @@ namespace BioRad.PCR.Analysis
                 List<PlateRead> reads = edo.PlateReads.Where(r => StepNumber == 0 || r.Step == StepNumber).OrderBy(r => r.Cycle).ToList();
                 double[] cycles = reads.Select(r => (double)r.Cycle).ToArray();
                 List<Dictionary<string, double>> values = reads.Select(r => r.Readings.ToDictionary(x => x.Well + "/" + x.Fluor, x => x.Value)).ToList();
-                List<WellSample> samples = plate.Experiments.SelectMany(e => e.Wells).SelectMany(w => w.Samples).ToList();
+                ILookup<string, WellSample> samples = plate.Experiments.SelectMany(e => e.Wells).SelectMany(w => w.Samples).ToLookup(s => s.FluorName);
                 WellGroupPlateSetup = new WellGroupPlateSetupInfo(plate.Rows, plate.Columns);
                 data = plate.AllFluors().Select(fluor => (IPCRData)new PCRData
                 {
                     Fluorophor = fluor,
                     NumberCycles = edo.Protocol.Cycles,
-                    WellSamples = samples.Where(s => s.FluorName == fluor.FluorName).ToList(),
-                    SeriesArray = samples.Where(s => s.FluorName == fluor.FluorName).Select(s => s.PlateIndex).Distinct().Select(well => (ISeries)new Series
+                    WellSamples = samples[fluor.FluorName].ToList(),
+                    SeriesArray = samples[fluor.FluorName].Select(s => s.PlateIndex).Distinct().Select(well => (ISeries)new Series
                     {
                         WellPlateIndex = well,
                         TimebaseVector = new ScalarVector(cycles),

@@ -194,9 +194,13 @@ namespace BioRad.Common.Enumeration
                 new XAttribute("Block", i.Block), new XAttribute("Base", i.CyclerBase), new XAttribute("Name", i.Name),
                 new XAttribute("Serial", i.SerialNumber), new XAttribute("BlockIndex", i.BlockIndex), new XAttribute("Instance", i.Instance),
                 new XAttribute("Emulated", i.IsEmulated),
-                new XElement("Cycler", i.CyclerConnectionParameters.Select(p => new XElement("P", new XAttribute("K", p.Key), new XAttribute("V", p.Value)))),
-                new XElement("Block", i.BlockConnectionParameters.Select(p => new XElement("P", new XAttribute("K", p.Key), new XAttribute("V", p.Value)))),
+                Parameters("Cycler", i.CyclerConnectionParameters), Parameters("Block", i.BlockConnectionParameters),
                 node.Children.Select(Serialize));
+        }
+
+        private static XElement Parameters(string name, Dictionary<string, string> parameters)
+        {
+            return new XElement(name, parameters.Select(p => new XElement("P", new XAttribute("K", p.Key), new XAttribute("V", p.Value))));
         }
 
         private static Dictionary<string, string> Parameters(XElement element)

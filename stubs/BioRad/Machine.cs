@@ -42,7 +42,6 @@ namespace BioRad.PCR.Machine
             };
             int number;
             BlockType = instrument.Block;
-            IsRealTimeBlock = instrument.Block == Blocks.RealTime;
             ProductId = int.TryParse(parameter(DeviceContext.Query.c_Pid), out number) ? number : 0;
             AlphaId = new AlphaId(int.TryParse(parameter(DeviceContext.Query.c_IDAlphaUnit), out number) ? number : 0);
             LidForce = (RemoteCommand.LidForceOptions)Enum.Parse(typeof(RemoteCommand.LidForceOptions),
@@ -54,7 +53,7 @@ namespace BioRad.PCR.Machine
         public Blocks BlockType { get; private set; }
         public int ProductId { get; private set; }
         public AlphaId AlphaId { get; private set; }
-        public bool IsRealTimeBlock { get; private set; }
+        public bool IsRealTimeBlock { get { return BlockType == Blocks.RealTime; } }
         public RemoteCommand.LidForceOptions LidForce { get; private set; }
         public RemoteCommand.LidPositions LidPosition { get; private set; }
     }

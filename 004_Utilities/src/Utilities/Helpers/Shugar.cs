@@ -138,8 +138,7 @@ namespace Utilities.Helpers
             // A value runs from "=" to the first ";" or the end of the string. Values therefore
             // must not contain whitespace or ";". Every match is replaced, and a missing name is
             // appended. Example: "a=1;b=2;" with a set to 5 gives "a=5;b=2;".
-            string pattern = String.Format(@"(?<=^|;)\s*{0}\s*=\s*\S*?(;|\Z)+", Regex.Escape(paramName));
-            Regex rgx = new Regex(pattern);
+            Regex rgx = ParameterRegex(paramName);
             Match match = rgx.Match(parametersString);
 
             if (match.Success)
@@ -148,6 +147,11 @@ namespace Utilities.Helpers
                 parametersString += String.Format("{0}={1};", paramName, paramValue);
         }
         
+        private static Regex ParameterRegex(string paramName)
+        {
+            return new Regex(String.Format(@"(?<=^|;)\s*{0}\s*=\s*\S*?(;|\Z)+", Regex.Escape(paramName)));
+        }
+
         /// <summary>
         /// Получение значения параметра. Пример формата параметров "paramName1=paramValue1;paramName2=paramValue2;paramName3=paramValue3;" .
         /// </summary>
@@ -156,8 +160,7 @@ namespace Utilities.Helpers
         /// <returns></returns>
         public static string GetParameterValue(string parametersString, string paramName)
         {
-            string pattern = String.Format(@"(?<=^|;)\s*{0}\s*=\s*\S*?(;|\Z)+", Regex.Escape(paramName));
-            Regex rgx = new Regex(pattern);
+            Regex rgx = ParameterRegex(paramName);
             Match match = rgx.Match(parametersString);
 
             // Returns the text after the first "=" with ";" removed. Example: "a=1;b=2;" for b
