@@ -45,5 +45,15 @@ namespace Epl2Printer.Tests
                 "B180,141,0,UA0,2,4,20,B,\"12345678\"",
             }, Layout(builder, 253, 456));
         }
+
+        [Fact]
+        public void A_quote_or_backslash_in_the_data_is_escaped_in_the_quoted_field()
+        {
+            var builder = new ZebraLabelBuilder();
+            builder.TextElement("2\" x 1\\4").At(10, 10).BarcodeElement("A\"1").At(10, 40);
+
+            Assert.Equal(new[] { "A10,10,0,3,1,1,N,\"2\\\" x 1\\\\4\"", "B10,40,0,UA0,2,4,20,B,\"A\\\"1\"" },
+                Layout(builder, 406, 812));
+        }
     }
 }

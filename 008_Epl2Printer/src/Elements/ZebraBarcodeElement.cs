@@ -22,14 +22,14 @@ namespace Epl2Printer.Elements
         /// <summary>
         /// The type code is looked up by the enum's integer value, so the order of barcodeTypeCodes
         /// must match the BarcodeType order, and a value past the end throws
-        /// IndexOutOfRangeException. The data is quoted as it stands, with no escaping of embedded
-        /// quotes.
+        /// IndexOutOfRangeException. The data is quoted, a backslash or quote in it escaped by a
+        /// backslash.
         /// </summary>
         public string ToZebraInstruction()
         {
             return string.Format(/*B     - X Position  - Y Position  - Orientation - barcode  - Narrow Width  - Wide Width - Height - Print <HumanReadble> Code Flag - Barcode Data*/
                                 "B{0},{1},{2},{3},{4},{5},{6},{7},\"{8}\"",
-                                X, Y, (int)Rotation, barcodeTypeCodes[(int)Type],  NarrowBarWidth, WideBarWidth, Height, PrintHumanReadableCode == true ? "B" : "N", Data);
+                                X, Y, (int)Rotation, barcodeTypeCodes[(int)Type],  NarrowBarWidth, WideBarWidth, Height, PrintHumanReadableCode == true ? "B" : "N", Data?.Replace("\\", "\\\\").Replace("\"", "\\\""));
         }
 
         /// <summary>

@@ -33,12 +33,12 @@ namespace Epl2Printer.Elements
         #region Interface members
         /// <summary>
         /// The font and rotation enums are written as their integer values, so those values must
-        /// equal the printer's codes. The data is quoted without escaping.
+        /// equal the printer's codes. The data is quoted, a backslash or quote in it escaped by a backslash.
         /// </summary>
         public string ToZebraInstruction()
         {
             return string.Format("A{0},{1},{2},{3},{4},{5},{6},\"{7}\"", X, Y, (int)Rotation, 
-                                (int)Font, HorizontalMultiplier, VerticalMultiplier, IsReverse == true ? "R" : "N" , Data);
+                                (int)Font, HorizontalMultiplier, VerticalMultiplier, IsReverse == true ? "R" : "N" , Data?.Replace("\\", "\\\\").Replace("\"", "\\\""));
         }
         #endregion
 
