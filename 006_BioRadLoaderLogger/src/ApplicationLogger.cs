@@ -99,13 +99,11 @@ namespace CommonLib
     /// <param name="args"></param>
     public static void Log(string contents, params object[] args)
     {
-      // Despite the name, the formatted text is logged as a Warning, unlike Log(string), which
-      // logs as Information.
       if (instance != null)
       {
         // string.Format throws FormatException when the placeholders don't match args; the
         // exception reaches the caller and is not logged.
-        instance.Warning(string.Format(contents, args));
+        instance.Log(string.Format(contents, args));
       }
     }
 

@@ -55,9 +55,9 @@ namespace CommonLib
       // default), so one write can take the file past the limit before it is moved.
       if (fi.Directory != null && fi.Exists && fi.Length > FileLimitSize)
       {
-        // The rolled name adds a ddMMyyhhmmss stamp with a 12-hour clock and no AM/PM; two
-        // rollovers in the same second produce the same name and File.Move throws.
-        File.Move(Filename, Path.Combine(fi.Directory.FullName, $"{Path.GetFileNameWithoutExtension(Filename)}{DateTime.Now.ToString("ddMMyyhhmmss")}.log"));
+        // The rolled name adds a ddMMyyHHmmss stamp; two rollovers in the same second produce
+        // the same name and File.Move throws.
+        File.Move(Filename, Path.Combine(fi.Directory.FullName, $"{Path.GetFileNameWithoutExtension(Filename)}{DateTime.Now.ToString("ddMMyyHHmmss")}.log"));
         // The pattern matches every .log file starting with the base name, including the file just
         // rolled over; the live file is matched only if it ends in .log.
         string[] files = Directory.GetFiles(fi.Directory.FullName, $"{Path.GetFileNameWithoutExtension(Filename)}*.log");
