@@ -39,7 +39,7 @@ namespace printBarcodes
     {
         /// <summary>
         /// Culture is forced to en-US for the whole build and restored on success or failure; Word
-        /// is left open and visible for the user to print.
+        /// is left open and visible for the user to print, or quit without saving on failure.
         /// </summary>
         public void PrintBarcodes(IEnumerable<string> headers, List<SerieHeader> serieHeaders, List<KeyValuePair<string, string>> valuesToPrint, List<string> barcodes, string parametersStr, string barcodesSrt)
         {
@@ -234,6 +234,8 @@ namespace printBarcodes
             catch (Exception)
             {
                 System.Threading.Thread.CurrentThread.CurrentCulture = currentCulture;
+                object doNotSave = WdSaveOptions.wdDoNotSaveChanges, missing = Type.Missing;
+                appWord.Quit(ref doNotSave, ref missing, ref missing);
                 throw;
             }
         }

@@ -31,6 +31,11 @@ namespace Microsoft.Office.Interop.Word
                         Console.Out.Write(document.ToPlainText());
             }
         }
+
+        /// <summary>
+        /// Closes every document; the stand-in keeps no files, so nothing is saved.
+        /// </summary>
+        public void Quit(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument) => Documents.List.Clear();
     }
 
     public class ApplicationClass : Application { }

@@ -25,6 +25,8 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdDocumentType { wdTypeDocument = 0 }
 
+    public enum WdSaveOptions { wdDoNotSaveChanges = 0 }
+
     public enum WdDefaultTableBehavior { wdWord9TableBehavior = 1 }
 
     public enum WdParagraphAlignment { wdAlignParagraphLeft = 0, wdAlignParagraphCenter = 1 }
