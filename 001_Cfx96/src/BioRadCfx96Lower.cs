@@ -216,6 +216,14 @@ namespace Cfx96
                     if (info.Points.Count == 0)
                     {
                         GenerateDebuggerRunInfo(data, info);
+                        // The points built from the file get the same channel contexts as the
+                        // copied ones above.
+                        foreach (PointInfo point in info.Points)
+                        {
+                            point.PointResults = new PointContext();
+                            foreach (DeviceChannel deviceChannel in Channels.Where(c => methodSettings.ChannelProcessingSettings.Any(o => o.ChannelName == c.Name)))
+                                point.PointResults.Channels.Add(deviceChannel.Designation, new ChannelContext());
+                        }
                     }
 
                     if (data != null)
@@ -544,6 +552,8 @@ namespace Cfx96
             {
                 // Cleared in finally so a failed Start or a closed editor does not block the next
                 // call.
+                if (_dataEditProcess != null)
+                    _dataEditProcess.Dispose();
                 _dataEditProcess = null;
             }
             return false;
@@ -680,6 +690,11 @@ namespace Cfx96
                     }
                 }
             }
+            catch (BioRadCfx96Exception)
+            {
+                // A bad results file reaches the caller.
+                throw;
+            }
             catch(Exception ex)
             {
                 var exception = new UnknownException(ex);
@@ -735,9 +750,9 @@ namespace Cfx96
                     switch (w.SampleType)
                     {
                         case PlateSetupConventions.SampleType.QuantitationStandard:
+                        case PlateSetupConventions.SampleType.Standard:
                             point.PointType = E_PointType.Standard;
                             break;
-                        case PlateSetupConventions.SampleType.Standard:
                         case PlateSetupConventions.SampleType.NTC:
                             point.PointType = E_PointType.NTC;
                             break;

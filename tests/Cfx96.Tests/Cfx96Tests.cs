@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using CalculationLib;
 using Cfx96.CalculationSettings;
 using CommonLib;
@@ -37,6 +38,7 @@ namespace Cfx96.Tests
         public readonly PlateRunInfo Run;
         public readonly string Results;
         public readonly List<string> Events = new List<string>();
+        public readonly List<string> BesideTemp = new List<string>();
         public readonly bool Started;
 
         public Cfx96Host()
@@ -53,10 +55,17 @@ namespace Cfx96.Tests
             foreach (string[] point in File.ReadAllLines(Path.Combine(Data, "points.txt")).Select(l => l.Split('\t')))
                 Run.Points.Add(new PointInfo { Position = int.Parse(point[0]), Name = point[1], PointType = (E_PointType)Enum.Parse(typeof(E_PointType), point[2]) });
             Results = Path.Combine(Folder, "run", "results.pcrd");
-            Started = Driver.StartRun(Run, 0, 96, Path.Combine(Data, "template.zip"), Results);
-            lock (Events)
-                while (!Events.Any(e => e.StartsWith("RunFinished")))
-                    Assert.True(Monitor.Wait(Events, 60000), "no RunFinished");
+            // Files made during the run beside the temp folder, under a name that starts as its name.
+            string temp = Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar);
+            using (var watcher = new FileSystemWatcher(Path.GetDirectoryName(temp), Path.GetFileName(temp) + "*"))
+            {
+                watcher.Created += (s, e) => { lock (BesideTemp) BesideTemp.Add(e.Name); };
+                watcher.EnableRaisingEvents = true;
+                Started = Driver.StartRun(Run, 0, 96, Path.Combine(Data, "template.zip"), Results);
+                lock (Events)
+                    while (!Events.Any(e => e.StartsWith("RunFinished")))
+                        Assert.True(Monitor.Wait(Events, 60000), "no RunFinished");
+            }
         }
 
         public ISimpleLogger Logger()
@@ -140,6 +149,8 @@ namespace Cfx96.Tests
             Assert.True(host.Started);
             Assert.Equal(new[] { "RunStarted", "RunFinished Completed" }, host.Events);
             Assert.True(File.Exists(host.Results));
+            // The template's two files are unpacked inside the temp folder.
+            Assert.Empty(host.BesideTemp);
         }
 
         [Fact]
@@ -181,6 +192,27 @@ namespace Cfx96.Tests
                         Assert.InRange(ct, 5, 25);
                 }
             Assert.Contains(result.Points, p => p.PointType == E_PointType.NTC);
+        }
+
+        [Fact]
+        public void AMethodWithoutPositionsIsProcessedOnTheFilesWellsAndTheirTypes()
+        {
+            // Well 3 marked as a standard in the results file, as Bio-Rad's software marks one.
+            XDocument file = XDocument.Load(host.Results);
+            foreach (XElement sample in file.Descendants("Sample").Where(s => (string)s.Attribute("PlateIndex") == "2"))
+                sample.SetAttributeValue("Type", "Standard");
+            string results = Path.Combine(host.Folder, "standard.pcrd");
+            file.Save(results);
+            var methodic = new MethodicProcessingSettings { Id = 6, SrcDataFolderPath = Directory.CreateDirectory(Path.Combine(host.Folder, "no-positions")).FullName };
+            string[] fam = File.ReadAllLines(Path.Combine(Cfx96Host.Data, "methodic.txt"))[0].Split('\t');
+            methodic.ChannelProcessingSettings.Add(new MethodicChannelProcessingSettings { ChannelName = fam[0], CalculationSettings = fam[1] });
+
+            RunInfo result = host.Driver.GetProcessedRunResults(results, new[] { methodic }, false, host.Run)[6];
+
+            Assert.Equal(96, result.Points.Count);
+            PointInfo standard = result.Points.Single(p => p.Position == 3);
+            Assert.Equal(E_PointType.Standard, standard.PointType);
+            Assert.InRange((double)standard.PointResults.Channels["Green"].Values["Ct"], 5, 25);
         }
 
         [Fact]

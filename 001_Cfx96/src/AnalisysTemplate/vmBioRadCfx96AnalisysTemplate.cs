@@ -67,8 +67,8 @@ namespace Cfx96.AnalisysTemplate
                 {
                     try
                     {
-                        // Any failure while reading is swallowed, so a bad or incomplete archive
-                        // leaves the previous paths in place.
+                        // Any failure while reading is swallowed, and a bad or incomplete archive
+                        // leaves no file paths, so no later edit writes an earlier template into it.
                         using (var fs = File.Open(_filePath, FileMode.Open, FileAccess.Read))
                         using (var zis = new ZipInputStream(fs))
                         {
@@ -113,7 +113,7 @@ namespace Cfx96.AnalisysTemplate
                     }
                     catch (Exception)
                     {
-
+                        _protocolFilePath = _protocolFileName = _plateSetupFilePath = _plateSetupFileName = null;
                     }
                 }
                 OnPropertyChanged(o => o.FilePath);
