@@ -451,12 +451,17 @@ namespace RotorGeneBase
                     // else branch.
                     T driver = new T();
                     driver.InitializeSecond();
-                    string ctValuesFilePathR, fluorValuesFilePathR;
-                    driver.FillValues(pathToFile, curvesCt, curvesFl, out ctValuesFilePathR, out fluorValuesFilePathR);
-                    File.Copy(ctValuesFilePathR, ctValuesFilePath, true);
-                    File.Copy(fluorValuesFilePathR, fluorValuesFilePath, true);
-                    
-                    driver.Shutdown();
+                    try
+                    {
+                        string ctValuesFilePathR, fluorValuesFilePathR;
+                        driver.FillValues(pathToFile, curvesCt, curvesFl, out ctValuesFilePathR, out fluorValuesFilePathR);
+                        File.Copy(ctValuesFilePathR, ctValuesFilePath, true);
+                        File.Copy(fluorValuesFilePathR, fluorValuesFilePath, true);
+                    }
+                    finally
+                    {
+                        driver.Shutdown();
+                    }
                 }
                 else
                 {
