@@ -174,15 +174,15 @@ namespace Cfx96DriverLoader
             }
             catch (Exception e)
             {
-                // An exception thrown after the connection checks is only logged, and execution
-                // goes on to return true, so the caller cannot tell it apart from a normal start.
+                // An exception thrown during the start is logged and reported as a failed start.
                 LogException(e, "while loader starting");
+                return false;
             }
 
             Log("Start() completed.");
 
-            // True means the loader started, or that an exception was caught and logged above;
-            // false is returned only when there are no users or when both connection tries fail.
+            // True means the loader started; false is returned when there are no users, when both
+            // connection tries fail or when an exception was caught and logged above.
             return true;
         }
 
@@ -220,10 +220,11 @@ namespace Cfx96DriverLoader
             if (String.IsNullOrEmpty(pathToResults))
                 throw new ArgumentNullException(pathToResults);
             
-            // A file that does not exist yields null from OpenFile, and FillPlateSetup or
-            // GetInstrumentParameters then dereference it.
+            // A file that does not exist yields null from OpenFile, and the start is refused.
             Protocol2 protocol = ReadProtocolFile(protocolFilePath);
             PlateSetup2 plateSetup = ReadPlateSetupFile(plateSetupFilePath);
+            if (protocol == null || plateSetup == null)
+                return "Файл протокола или планшета не найден.";
             // The plate setup wells are rebuilt from runInfo before the instrument is checked, so
             // the plate is changed even when the start is refused further down.
             FillPlateSetup(runInfo, plateSetup);
@@ -393,13 +394,14 @@ namespace Cfx96DriverLoader
         {
             try
             {
-                // Stop, resume and pause all do nothing without an active watcher. Their
-                // exceptions are swallowed, and they return null in every case.
+                // Stop, resume and pause all do nothing without an active watcher. They return
+                // null on success and the exception's message when the command fails.
                 if (_currentExperimentWatcher != null)
                     _currentExperimentWatcher.StopExperiment();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                return ex.Message;
             }
 
             return null;
@@ -412,8 +414,9 @@ namespace Cfx96DriverLoader
                 if (_currentExperimentWatcher != null)
                     _currentExperimentWatcher.ResumeExperiment();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                return ex.Message;
             }
             return null;
         }
@@ -425,8 +428,9 @@ namespace Cfx96DriverLoader
                 if (_currentExperimentWatcher != null)
                     _currentExperimentWatcher.PauseExperiment();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                return ex.Message;
             }
 
             return null;
@@ -870,7 +874,12 @@ namespace Cfx96DriverLoader
                         Directory.CreateDirectory(path);
                     }
 
-                    // Flagship watcher (just set event)
+                    // Flagship watcher (just set event); one left by an earlier try is released first
+                    if (m_WatcherFlagship != null)
+                    {
+                        m_WatcherFlagship.EnumerationEvent -= EnumerationServiceHandler;
+                        m_WatcherFlagship.Dispose();
+                    }
                     NewEnumerationInfoEventHandler handlerFlagship = EnumerationServiceHandler;
                     m_WatcherFlagship = new EnumeratorWatcher(path, ApplicationPath.FlagshipConnectedInstrumentsFilename(), Blocks.Flagship);
                     m_WatcherFlagship.EnumerationEvent += new NewEnumerationInfoEventHandler(handlerFlagship);

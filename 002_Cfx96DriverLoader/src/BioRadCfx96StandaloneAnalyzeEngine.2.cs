@@ -281,13 +281,14 @@ namespace Cfx96DriverLoader
 
         public static FileType GetFileType(object edo)
         {
-            if (edo is ExperimentalData)
-            {
-                return FileType.OPD;
-            }
-            else if (edo is ExperimentalData2)
+            // ExperimentalData2 derives from ExperimentalData, so it is tested first.
+            if (edo is ExperimentalData2)
             {
                 return FileType.PCRD;
+            }
+            else if (edo is ExperimentalData)
+            {
+                return FileType.OPD;
             }
             // Any other object, including null, gives Unassigned.
             return FileType.Unassigned;

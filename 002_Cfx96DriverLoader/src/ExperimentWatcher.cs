@@ -158,7 +158,7 @@ namespace Cfx96DriverLoader
 
         /// <summary>
         /// Builds the analysis data from the run folder and hooks the quantification object. Any
-        /// exception is swallowed; on failure the data object is cleared so later analysis is
+        /// exception is logged; on failure the data object is cleared so later analysis is
         /// skipped, but the engine may still be null, letting a later message retry.
         /// </summary>
         private void InitializeEngine(string ripFolder)
@@ -211,8 +211,9 @@ namespace Cfx96DriverLoader
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Log(String.Format("ERROR: {0}", ex.Message));
             }
             finally
             {
@@ -233,8 +234,9 @@ namespace Cfx96DriverLoader
             {
                 _pcrQuantAnalysisObject.AsynchUpdate(_globalData);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log(String.Format("ERROR: {0}", ex.Message));
             }
         }
 
@@ -400,8 +402,8 @@ namespace Cfx96DriverLoader
             {
                 MachineRunState runState = (MachineRunState)args.Message.Parts[MessagePartTag.RUN_STATE];
                 Log(String.Format("BIO-RAD CFX96 OnRunHandler: PreviousState = {0}, CurrentState = {1}", runState.PreviousState, runState.CurrentState));
-                // Once finished, later run state messages are only logged. Note nothing here sets
-                // the flag, so each completed, cancelled or failed state raises the event.
+                // Once finished, later run state messages are only logged: the first completed,
+                // cancelled or failed state sets the flag and raises the event.
                 if (_finished)
                 {
                     return;
@@ -422,6 +424,7 @@ namespace Cfx96DriverLoader
                     isFinished = true;
                     Log(String.Format("BIO-RAD CFX96 OnRunHandler: RUN FAILED"));
                 }
+                _finished = isFinished;
                 if (isFinished && RunFinished!=null)
                 {
                     var statusMessage=String.Empty;
@@ -472,9 +475,13 @@ namespace Cfx96DriverLoader
 
         private void StopConnectTimer()
         {
-            _connectTimer.Change(Timeout.Infinite, Timeout.Infinite); 
-            _connectTimer.Dispose();
-            _connectTimer = null;
+            // The tick and a machine change may stop the timer at once on two threads: only one
+            // of them takes it.
+            Timer connectTimer = Interlocked.Exchange(ref _connectTimer, null);
+            if (connectTimer == null)
+                return;
+            connectTimer.Change(Timeout.Infinite, Timeout.Infinite); 
+            connectTimer.Dispose();
         }
 
         /// <summary>
@@ -524,13 +531,17 @@ namespace Cfx96DriverLoader
         #endregion
 
         /// <summary>
-        /// Detaches all handlers. Afterward the parameters are null, so calling StopWatch again or
-        /// the stop, pause and resume commands would throw.
+        /// Detaches all handlers and stops the connect timer. Afterward the parameters are null, so
+        /// the stop, pause and resume commands would throw; calling StopWatch again does nothing.
         /// </summary>
         public void StopWatch()
         {
-            _currentExperimentParameters.Machine.MachineDataEvent -= OnMachineDataEvent;
+            // The handler is on the machine attached last, which after a reconnection is not the
+            // one in the parameters.
+            if (_machine != null)
+                _machine.MachineDataEvent -= OnMachineDataEvent;
             MachineCollection.Instance.MachineChangeEvent -= OnMachineChangeEvent;
+            StopConnectTimer();
             if (_pcrQuantAnalysisObject!=null)
             {
                 _pcrQuantAnalysisObject.DataDirtyEvent -= OnPcrQuantAnalysisObjectDataDirtyEvent;

@@ -3,8 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using BioRad.Common;
+using BioRad.PCR.Data.ExperimentalData2;
+using BioRad.PCR.Machine;
+using BioRad.PCR.RunControl;
 using CalculationLib;
 using Cfx96DriverLoader.DataExchange;
+using Cfx96DriverLoader.Emulation;
 using DeviceDriverLib.RunInfos;
 using Xunit;
 
@@ -220,6 +225,72 @@ namespace Cfx96DriverLoader.Tests
           host.Loader.StartRun(LoaderHost.RunInfo(), host.Protocol(40, 25), host.Plate, Path.Combine(host.Folder, "r.pcrd")));
         host.Loader.StopRun();
         run.WaitFor("RunFinished");
+      }
+    }
+
+    [Fact]
+    public void AStartWhoseFlagshipServerCannotBeLaunchedReturnsFalse()
+    {
+      host.Loader.Stop();
+      host.Domain.DoCallBack(NameAMissingFlagshipServer);
+      try
+      {
+        Assert.False(host.Loader.Start(true, "CFX96-0001"));
+      }
+      finally
+      {
+        host.Domain.DoCallBack(NameTheFlagshipServer);
+        host.Loader.Stop();
+        Assert.True(host.Loader.Start(true, "CFX96-0001"));
+      }
+    }
+
+    private static void NameAMissingFlagshipServer()
+    {
+      ApplicationStateData.GetInstance[ApplicationStateData.Setting.StartFlagshipServerCommand] = "NoFlagshipServer.exe";
+    }
+
+    private static void NameTheFlagshipServer()
+    {
+      ApplicationStateData.GetInstance[ApplicationStateData.Setting.StartFlagshipServerCommand] = "FlagshipServer.exe";
+    }
+
+    [Fact]
+    public void AWatcherDisposedAfterItsWatchStoppedThrowsNothing()
+    {
+      host.Domain.DoCallBack(StopAWatchThenDisposeTheWatcher);
+    }
+
+    private static void StopAWatchThenDisposeTheWatcher()
+    {
+      IMachine machine = MachineCollection.Instance.GetAllConnectedMachines().First().Machine;
+      var watcher = new ExperimentWatcher(new PrepareRunInstrumentParameters { Machine = machine });
+      watcher.StartWatch();
+      watcher.StopWatch();
+      watcher.Dispose();
+    }
+
+    [Fact]
+    public void AnalysedDataOfTheNewerFormatIsTypedPcrd()
+    {
+      Assert.Equal(BioRadCfx96StandaloneAnalyzeEngine.FileType.PCRD, BioRadCfx96StandaloneAnalyzeEngine.GetFileType(new ExperimentalData2()));
+    }
+
+    [Fact]
+    public void EmulationWritesAMiniOpticonBesideTheCfx96()
+    {
+      string miniOpticons = Path.Combine(ApplicationPath.SimulatedConnectedInstrumentsFolderPath(), ApplicationPath.MiniOpticonConnectedInstrumentsFilename());
+      var builder = new EmulationBuilder();
+      builder.AddCfx96Instrument("CFX96-SIM00");
+      builder.RootNodes.Add(new TreeNode { NodeType = NodeTypes.MO, Text = "MO-01" });
+      try
+      {
+        Assert.True(builder.WriteSimulatedConnectedInstruments());
+        Assert.Contains("Serial=\"MO-01\"", File.ReadAllText(miniOpticons));
+      }
+      finally
+      {
+        File.Delete(miniOpticons);
       }
     }
   }
