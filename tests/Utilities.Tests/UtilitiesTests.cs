@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
@@ -158,6 +159,17 @@ namespace Utilities.Tests
     }
 
     [Fact]
+    public void AMenuWhoseLastGroupIsEmptyLoadsAgain()
+    {
+      // As SaveMenu writes a group without sub-groups.
+      var xml = "<UserMenu DisplayName=\"Main\"><UserMenuGroup DisplayName=\"empty\" /></UserMenu>";
+      var menu = new UserMenu();
+      EndsInTime(() => menu.ReadXml(XmlReader.Create(new StringReader(xml))));
+      Assert.Equal("Main", menu.Name);
+      Assert.Empty(menu.Groups);
+    }
+
+    [Fact]
     public void PdfSettingsReadThePrinterSectionAndTreatAMissingFileAsEmpty()
     {
       var file = Temp("settings.ini");
@@ -168,6 +180,10 @@ namespace Utilities.Tests
       Assert.Equal("never", settings.GetValue("ShowSettings"));
       settings.LoadSettings(file + ".missing");
       Assert.Null(settings.GetValue("Output"));
+      // As written for a printer before version 7: UTF-16 without a byte order mark.
+      File.WriteAllText(file, "[PDF Printer]\r\n  Output=C:\\old.pdf\r\n", new UnicodeEncoding(false, false));
+      settings.LoadSettings(file);
+      Assert.Equal("C:\\old.pdf", settings.GetValue("Output"));
     }
 
     [Fact]

@@ -172,14 +172,15 @@ namespace Utilities.Helpers {
             if (element != null) {
                 // Removing the handler first keeps it from being attached twice when the command
                 // is changed. The handler stays attached even after the command is set to null,
-                // but then it does nothing.
-                element.PreviewKeyDown -= OnControlCommandPreviewKeyDown;
-                element.PreviewKeyDown += OnControlCommandPreviewKeyDown;
+                // but then it does nothing. It also runs for a key already handled, since an
+                // enclosing Enter traversal container tunnels first and marks Enter handled.
+                element.RemoveHandler(UIElement.PreviewKeyDownEvent, (KeyEventHandler) OnControlCommandPreviewKeyDown);
+                element.AddHandler(UIElement.PreviewKeyDownEvent, (KeyEventHandler) OnControlCommandPreviewKeyDown, true);
             }
         }
         private static void OnControlCommandPreviewKeyDown(object sender, KeyEventArgs e) {
-            // Enter is not marked handled, so the command runs and the key still reaches the
-            // control and any Enter traversal handler.
+            // Enter is not marked handled, so the key still reaches the control and any Enter
+            // traversal handler inside it.
             if (e.Key == Key.Return) {
                 var control = (DependencyObject) sender;
                 var command = GetEnterKeyCommand(control);

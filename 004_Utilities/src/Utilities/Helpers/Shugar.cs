@@ -116,11 +116,15 @@ namespace Utilities.Helpers
                 if (user.User.Equals(currentRule.IdentityReference) ||
                     principal.IsInRole((SecurityIdentifier) currentRule.IdentityReference))
                 {
-                    // Rules that cover only some of the requested rights are skipped. Among
-                    // matching rules, the last one in the list decides Allow or Deny. With no
-                    // matching rule the result stays false.
+                    // Rules that cover only some of the requested rights are skipped. A matching
+                    // Deny rule takes precedence over any Allow rule, wherever it stands in the
+                    // list. With no matching rule the result stays false.
                     if ((currentRule.FileSystemRights & rights) == rights)
-                        result = currentRule.AccessControlType.Equals(AccessControlType.Allow);
+                    {
+                        if (currentRule.AccessControlType.Equals(AccessControlType.Deny))
+                            return false;
+                        result = true;
+                    }
                 }
             }
 

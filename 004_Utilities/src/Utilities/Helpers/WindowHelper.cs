@@ -159,6 +159,9 @@ namespace Utilities.Helpers
 			// values.
 			SetWindowLong(hwnd, GWL_STYLE, newStyle);
 
+			// Update the window's non-client area to reflect the changes
+			SetWindowPos(hwnd, IntPtr.Zero, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE | SWP_NOZORDER | SWP_FRAMECHANGED);
+
 			// This asks WPF to re-render the window's content.
 			window.InvalidateVisual();
 		}

@@ -69,7 +69,10 @@ namespace Utilities.MVVM
 
         public bool Exists(TEventKey eventKey)
         {
-            return m_events.ContainsKey(eventKey);
+            lock (m_events)
+            {
+                return m_events.ContainsKey(eventKey);
+            }
         }
     }
 

@@ -13,12 +13,15 @@ namespace Utilities.Utils
         public static BitmapImage LoadEmbeddedBitmap(Assembly assembly, string embeddedResourceName)
         {
             var bmp = new BitmapImage();
-            bmp.BeginInit();
-            bmp.StreamSource = assembly.GetManifestResourceStream(embeddedResourceName);
-            // OnLoad decodes the whole stream during EndInit, so the image stays usable after the
-            // stream is closed.
-            bmp.CacheOption = BitmapCacheOption.OnLoad;
-            bmp.EndInit();
+            using (var stream = assembly.GetManifestResourceStream(embeddedResourceName))
+            {
+                bmp.BeginInit();
+                bmp.StreamSource = stream;
+                // OnLoad decodes the whole stream during EndInit, so the image stays usable after
+                // the stream is closed.
+                bmp.CacheOption = BitmapCacheOption.OnLoad;
+                bmp.EndInit();
+            }
             return bmp;
         }
 
@@ -38,6 +41,7 @@ namespace Utilities.Utils
             MemoryStream ms = new MemoryStream();
             // PNG keeps the icon's transparency.
             bmp.Save(ms, ImageFormat.Png);
+            bmp.Dispose();
 
             BitmapImage img = new BitmapImage();
             img.CacheOption = BitmapCacheOption.OnLoad;

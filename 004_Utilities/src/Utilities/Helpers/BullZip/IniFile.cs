@@ -38,8 +38,7 @@ namespace Utilities.Helpers.BullZip
 
 		/// <summary>
 		/// Throws if FileName is unset or the file is missing. A duplicate section or a duplicate
-		/// key within one section makes Dictionary.Add throw, so such a file cannot be loaded. The
-		/// reader is not closed if an exception is thrown part way through.
+		/// key within one section makes Dictionary.Add throw, so such a file cannot be loaded.
 		/// </summary>
 		public void Load()
 		{
@@ -55,9 +54,10 @@ namespace Utilities.Helpers.BullZip
 
 			var num = 0;
 
-			// Without an explicit Encoding the reader detects UTF-8 from its byte order mark and
-			// otherwise reads UTF-8.
-			TextReader textReader = _encoding != null ? new StreamReader(_FileName, _encoding, false) : new StreamReader(_FileName);
+			// Without an explicit Encoding the encoding comes from the byte order mark, and a file
+			// without one is read as UTF-8 unless it is UTF-16 LE (as written for printers before
+			// version 7).
+			using TextReader textReader = _encoding != null ? new StreamReader(_FileName, _encoding, false) : new StreamReader(_FileName, PdfUtil.DetectIniEncoding(_FileName), false);
 
 			var activeCollection = _values;
 
@@ -174,8 +174,7 @@ namespace Utilities.Helpers.BullZip
 		/// <summary>
 		/// Overwrites the file. Top-level Values come first, then each section followed by a blank
 		/// line. Section keys are indented by two spaces, which Load strips again. Without an
-		/// explicit Encoding this writes UTF-16 little-endian, while Load without one reads UTF-8,
-		/// so set Encoding when reading such a file back.
+		/// explicit Encoding this writes UTF-16 little-endian with a byte order mark.
 		/// </summary>
 		public void Save()
 		{

@@ -108,8 +108,9 @@ namespace Utilities.Helpers.BullZip
 				return fileName + ".ini";
 			}
 
-			// The document name is URI-escaped, e.g. "a b" gives "settings_a%20b.ini".
-			return fileName + "_" + Uri.EscapeUriString(documentName) + ".ini";
+			// The document name is URI-escaped as data, so "/", ":", "?" and "*" are escaped too,
+			// e.g. "a b/c" gives "settings_a%20b%2Fc.ini".
+			return fileName + "_" + Uri.EscapeDataString(documentName) + ".ini";
 		}
 
 		public string GetSettingsFilePath(PdfSettingsFileType settingsFileType)

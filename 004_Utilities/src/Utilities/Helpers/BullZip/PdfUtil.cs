@@ -81,6 +81,7 @@ using Microsoft.Win32;
 			if (registryKey != null)
 			{
 				result = registryKey.GetValue(settingName, "").ToString();
+				registryKey.Close();
 			}
 
 			return result;
@@ -88,11 +89,13 @@ using Microsoft.Win32;
 
 		/// <summary>
 		/// Opens the file with its shell "printto" verb and blocks until the handler exits. Quotes
-		/// are stripped from the printer name so that it stays one quoted argument.
+		/// are stripped from the printer name so that it stays one quoted argument. A handler that
+		/// is already running takes the request without a new process; there is then nothing to
+		/// wait for and the request counts as handed over.
 		/// </summary>
 		public static bool PrintFile(string fileName, string printerName)
 		{
-			var process = new Process
+			using (var process = new Process
 			{
 				StartInfo =
 				{
@@ -100,12 +103,14 @@ using Microsoft.Win32;
 					Arguments = "\"" + (printerName ?? "").Replace("\"", "") + "\"",
 					Verb = "printto"
 				}
-			};
+			})
+			{
+				if (!process.Start())
+					return true;
+				process.WaitForExit();
 
-			process.Start();
-			process.WaitForExit();
-
-			return process.ExitCode == 0;
+				return process.ExitCode == 0;
+			}
 		}
 
 		/// <summary>
