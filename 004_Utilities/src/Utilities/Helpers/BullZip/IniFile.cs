@@ -52,7 +52,7 @@ namespace Utilities.Helpers.BullZip
 				throw new FileNotFoundException(string.Format("The ini file '{0}' does not exist.", _FileName));
 			}
 
-			var num = 0;
+			var lineNumber = 0;
 
 			// Without an explicit Encoding the encoding comes from the byte order mark, and a file
 			// without one is read as UTF-8 unless it is UTF-16 LE (as written for printers before
@@ -63,7 +63,7 @@ namespace Utilities.Helpers.BullZip
 
 			while (textReader.Peek() >= 0)
 			{
-				num++;
+				lineNumber++;
 
 				// Only leading whitespace is removed here, so a key keeps any spaces before '=',
 				// and a value keeps its trailing spaces.
@@ -71,7 +71,7 @@ namespace Utilities.Helpers.BullZip
 
 				if (!text.Trim().StartsWith(";"))
 				{
-					string text3;
+					string name;
 					// A line with no '=' is stored as a key with a null value.
 					string value = null;
 
@@ -81,38 +81,38 @@ namespace Utilities.Helpers.BullZip
 
 						if (!text.EndsWith("]", StringComparison.Ordinal))
 						{
-							throw new Exception(string.Format("Unfinished section tag in ini file '{0}' line {1}: {2}", _FileName, num, text));
+							throw new Exception(string.Format("Unfinished section tag in ini file '{0}' line {1}: {2}", _FileName, lineNumber, text));
 						}
 
 						// Strips the brackets, e.g. "[PDF Printer]" gives "PDF Printer". "[]" is
 						// rejected just below.
-						text3 = text.Substring(1, text.Length - 2);
+						name = text.Substring(1, text.Length - 2);
 
-						if (string.IsNullOrEmpty(text3))
+						if (string.IsNullOrEmpty(name))
 						{
-							throw new Exception(string.Format("Section tag is blank in ini file '{0}' line {1}: {2}", _FileName, num, text));
+							throw new Exception(string.Format("Section tag is blank in ini file '{0}' line {1}: {2}", _FileName, lineNumber, text));
 						}
 
 						activeCollection = new ValueCollection();
-						_sections.Add(text3, activeCollection);
+						_sections.Add(name, activeCollection);
 					}
 					else
 					{
-						var num2 = text.IndexOf('=');
+						var equalsIndex = text.IndexOf('=');
 
-						if (num2 >= 0)
+						if (equalsIndex >= 0)
 						{
-							text3 = text.Substring(0, num2);
-							value = text.Substring(num2 + 1);
+							name = text.Substring(0, equalsIndex);
+							value = text.Substring(equalsIndex + 1);
 						}
 						else
 						{
-							text3 = text;
+							name = text;
 						}
 
-						if (text3 != "")
+						if (name != "")
 						{
-							activeCollection.Add(text3, value);
+							activeCollection.Add(name, value);
 						}
 					}
 				}
@@ -161,14 +161,14 @@ namespace Utilities.Helpers.BullZip
 				return defaultValue;
 			}
 
-			var iniValue = _sections[section];
+			var sectionValues = _sections[section];
 
-			if (!iniValue.ContainsKey(name))
+			if (!sectionValues.ContainsKey(name))
 			{
 				return defaultValue;
 			}
 
-			return iniValue[name];
+			return sectionValues[name];
 		}
 
 		/// <summary>
@@ -190,7 +190,7 @@ namespace Utilities.Helpers.BullZip
 			foreach (var kvp in _sections)
 			{
 				text = text + "[" + kvp.Key + "]" + writer.NewLine;
-				text = kvp.Value.Aggregate(text, (current, pair3) => current + string.Format("  {0}={1}" + writer.NewLine, pair3.Key, pair3.Value));
+				text = kvp.Value.Aggregate(text, (current, pair) => current + string.Format("  {0}={1}" + writer.NewLine, pair.Key, pair.Value));
 
 				text += writer.NewLine;
 			}
@@ -220,15 +220,15 @@ namespace Utilities.Helpers.BullZip
 				_sections.Add(section, new ValueCollection());
 			}
 
-			var iniValue = _sections[section];
+			var sectionValues = _sections[section];
 
-			if (!iniValue.ContainsKey(name))
+			if (!sectionValues.ContainsKey(name))
 			{
-				iniValue.Add(name, value);
+				sectionValues.Add(name, value);
 			}
 			else
 			{
-				iniValue[name] = value;
+				sectionValues[name] = value;
 			}
 		}
 
