@@ -136,32 +136,32 @@ namespace Utilities.Helpers.BullZip
 			}
 
 			var result = "";
-			string str;
+			string folder;
 			string str2;
 
 			switch (settingsFileType)
 			{
 				case PdfSettingsFileType.Settings:
 				case PdfSettingsFileType.User:
-					str = GetApplicationDataFolder();
+					folder = GetApplicationDataFolder();
 
-					if (string.IsNullOrEmpty(str))
+					if (string.IsNullOrEmpty(folder))
 					{
-						str = GetCommonApplicationDataFolder();
+						folder = GetCommonApplicationDataFolder();
 					}
 
-					result = str + "\\PDF Writer\\" + ValidFolderName(_printername) + "\\" + GetSettingsFileName(settingsFileType, documentName);
+					result = folder + "\\PDF Writer\\" + ValidFolderName(_printername) + "\\" + GetSettingsFileName(settingsFileType, documentName);
 					break;
 
 				case PdfSettingsFileType.RunOnce:
-					str = GetLocalApplicationDataFolder();
+					folder = GetLocalApplicationDataFolder();
 
-					if (string.IsNullOrEmpty(str))
+					if (string.IsNullOrEmpty(folder))
 					{
-						str = GetCommonApplicationDataFolder();
+						folder = GetCommonApplicationDataFolder();
 					}
 
-					result = str + "\\PDF Writer\\" + ValidFolderName(_printername) + "\\" + GetSettingsFileName(settingsFileType, documentName);
+					result = folder + "\\PDF Writer\\" + ValidFolderName(_printername) + "\\" + GetSettingsFileName(settingsFileType, documentName);
 					break;
 
 				case PdfSettingsFileType.Global:
@@ -301,14 +301,14 @@ namespace Utilities.Helpers.BullZip
 			}
 
 			var text = fileName;
-			const string text2 = "\\/:*?\"<>|";
+			const string invalidChars = "\\/:*?\"<>|";
 
-			for (var i = 0; i < text2.Length; i++)
+			for (var i = 0; i < invalidChars.Length; i++)
 			{
 				// Each character is replaced with "%" plus its two-digit hex code, e.g. ':' gives
 				// "%3a".
-				var replaceText = urlStyle ? $"%{(int)text2[i]:x2}" : "_";
-				text = text.Replace(text2[i].ToString(), replaceText);
+				var replaceText = urlStyle ? $"%{(int)invalidChars[i]:x2}" : "_";
+				text = text.Replace(invalidChars[i].ToString(), replaceText);
 			}
 
 			// Trailing dots are trimmed because Windows does not keep them in file names.
