@@ -80,8 +80,7 @@ namespace Utilities.Utils
                 if (stream != null)
                 {
                     // The cast throws if the markup's root is not a ResourceDictionary.
-                    var result = (System.Windows.ResourceDictionary) XamlReader.Load(stream);
-                    return result;
+                    return (System.Windows.ResourceDictionary) XamlReader.Load(stream);
                 }
             }
             return null;

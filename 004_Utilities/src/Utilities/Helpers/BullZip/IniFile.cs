@@ -203,14 +203,12 @@ namespace Utilities.Helpers.BullZip
 		{
 			// Uses the invariant culture so that the ReadSetting overloads can parse the value
 			// again.
-			var iniValue = value.ToString(CultureInfo.InvariantCulture);
-			WriteSetting(section, name, iniValue);
+			WriteSetting(section, name, value.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public void WriteSetting(string section, string name, int value)
 		{
-			var iniValue = value.ToString(CultureInfo.InvariantCulture);
-			WriteSetting(section, name, iniValue);
+			WriteSetting(section, name, value.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public void WriteSetting(string section, string name, string value)

@@ -137,7 +137,6 @@ namespace Utilities.Helpers.BullZip
 
 			var result = "";
 			string folder;
-			string str2;
 
 			switch (settingsFileType)
 			{
@@ -166,8 +165,7 @@ namespace Utilities.Helpers.BullZip
 
 				case PdfSettingsFileType.Global:
 				case PdfSettingsFileType.Defaults:
-					str2 = GetCommonApplicationDataFolder();
-					result = str2 + "\\PDF Writer\\" + ValidFolderName(_printername) + "\\" + GetSettingsFileName(settingsFileType, documentName);
+					result = GetCommonApplicationDataFolder() + "\\PDF Writer\\" + ValidFolderName(_printername) + "\\" + GetSettingsFileName(settingsFileType, documentName);
 					break;
 
 				default:
@@ -354,8 +352,7 @@ namespace Utilities.Helpers.BullZip
 
 			if (PdfUtil.GetPrinterVersionInfo(_printername).FileMajorPart < 7)
 			{
-				var unicodeEncoding = new UnicodeEncoding(false, false);
-				iniFile.Encoding = unicodeEncoding;
+				iniFile.Encoding = new UnicodeEncoding(false, false);
 			}
 			else
 			{

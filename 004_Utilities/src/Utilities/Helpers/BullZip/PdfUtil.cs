@@ -23,8 +23,7 @@ using Microsoft.Win32;
 
 			if (currentEncoding == Encoding.UTF8 && value != null && value.Length > 1 && value[1] == '\0')
 			{
-				var unicodeEncoding = new UnicodeEncoding(false, false);
-				currentEncoding = unicodeEncoding;
+				currentEncoding = new UnicodeEncoding(false, false);
 			}
 
 			streamReader.Close();
