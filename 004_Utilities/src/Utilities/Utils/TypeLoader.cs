@@ -102,13 +102,13 @@ namespace Utilities.Utils
                 if (File.Exists(filePath) && NeedAssembly(filePath))
                 {
  
-                    var ptr = isUseLoadFrom ?
+                    var assembly = isUseLoadFrom ?
                                     Assembly.LoadFrom(filePath) :
                                     Assembly.Load(AssemblyName.GetAssemblyName(filePath));
-                    ((ISimpleLogger)System.Windows.Application.Current).Log("LoadModule" + ptr.FullName); 
+                    ((ISimpleLogger)System.Windows.Application.Current).Log("LoadModule" + assembly.FullName); 
                     // GetTypes throws ReflectionTypeLoadException if any type's dependency cannot
                     // be resolved, and then no type from this assembly is registered.
-                    foreach (Type type in ptr.GetTypes())
+                    foreach (Type type in assembly.GetTypes())
                     {
                         ((ISimpleLogger)System.Windows.Application.Current).Log("LoadModule" + type.FullName); 
                         if (type.IsClass && type.IsPublic && !type.IsAbstract
@@ -117,7 +117,7 @@ namespace Utilities.Utils
                         {
                             // Add throws if the same type is seen twice, for example when a module
                             // is loaded again without calling Load first.
-                            availableTypes.Add(type, ptr);
+                            availableTypes.Add(type, assembly);
                         }
                     }
                 }
@@ -163,14 +163,14 @@ namespace Utilities.Utils
 
         private void CacheTypeInstance(Type typeToFind)
         {
-            object type = GetTypeInstance(typeToFind);
-            if(type == null)
+            object instance = GetTypeInstance(typeToFind);
+            if(instance == null)
             {
                 throw new NotSupportedException(string.Format("Type {0} not found!", typeToFind.FullName));
             }
             // Throws if typeToFind is already cached, so this is only called after both cache
             // checks fail.
-            cachedInstances.Add(typeToFind, (T)type);
+            cachedInstances.Add(typeToFind, (T)instance);
         }     
 
         public TType GetType<TType>() where TType : T
