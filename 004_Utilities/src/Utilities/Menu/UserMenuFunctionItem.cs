@@ -40,8 +40,8 @@ namespace Utilities.Menu
             }
             // Walks modules, groups, sub-groups and items to the first item whose SystemName
             // equals FunctionName; it needs the parent chain and MenuModules to be set.
-            var result = ParentGroup.ParentGroup.ParentMenu.MenuModules.SelectMany(fm => fm.ModuleFunctionGroups, (fm, menuSubGroups) => new { fm, menuSubGroups })
-                .SelectMany(a => a.menuSubGroups.FunctionGroup, (a, menuSubGroup) => new { a, menuSubGroup })
+            var result = ParentGroup.ParentGroup.ParentMenu.MenuModules.SelectMany(fm => fm.ModuleFunctionGroups, (fm, group) => new { fm, group })
+                .SelectMany(a => a.group.FunctionGroup, (a, menuSubGroup) => new { a, menuSubGroup })
             .SelectMany(a => ((ItemsGroup)a.menuSubGroup).FunctionGroup, (a, item) => new { a, item })
             .Where(a => a.item.SystemName == FunctionName)
             .Select(a => (FunctionItem)a.item).FirstOrDefault();
