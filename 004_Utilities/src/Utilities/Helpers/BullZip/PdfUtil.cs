@@ -118,9 +118,9 @@ using Microsoft.Win32;
 		/// </summary>
 		public static bool WaitForFile(string path, int timeoutMilliseconds)
 		{
-			var now = DateTime.Now;
+			var start = DateTime.Now;
 
-			while (DateTime.Now - now < new TimeSpan(0, 0, 0, 0, timeoutMilliseconds) && !File.Exists(path))
+			while (DateTime.Now - start < new TimeSpan(0, 0, 0, 0, timeoutMilliseconds) && !File.Exists(path))
 			{
 				Thread.Sleep(100);
 			}
