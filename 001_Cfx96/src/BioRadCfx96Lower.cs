@@ -784,8 +784,8 @@ namespace Cfx96
                 MessageDialog.ShowError(Messages.DeviceNotConnected);
                 return false;
             }
-            string analysisTemplateZipPath = null;
-            string analisysRunProtocolZipPath = null;
+            string protocolFilePath = null;
+            string plateSetupFilePath = null;
 
             try
             {
@@ -798,30 +798,30 @@ namespace Cfx96
                 // GetTempFileName creates an empty file, so the Exists check below is true. The
                 // file is then deleted and the path rebuilt so it carries the extension of the zip
                 // entry.
-                analysisTemplateZipPath = Path.GetTempFileName();
-                analisysRunProtocolZipPath = Path.GetTempFileName();
+                protocolFilePath = Path.GetTempFileName();
+                plateSetupFilePath = Path.GetTempFileName();
 
                 // extract *.zip:
                 using (FileStream fs = File.Open(analisysTemplatePath, FileMode.Open, FileAccess.Read))
                 using (ZipInputStream stream = new ZipInputStream(fs))
                 {
                     byte[] buffer = new byte[1024];
-                    // The first entry in the archive is taken as the analysis template and the
-                    // second as the run protocol, so their order inside the zip matters. Further
+                    // The first entry in the archive is taken as the protocol and the second as
+                    // the plate setup, so their order inside the zip matters. Further
                     // entries are ignored.
                     ZipEntry entry = stream.GetNextEntry();
                     if (entry != null)
                     {
-                        if (File.Exists(analysisTemplateZipPath))
+                        if (File.Exists(protocolFilePath))
                         {
-                            File.Delete(analysisTemplateZipPath);
-                            analysisTemplateZipPath = Path.Combine(Path.GetDirectoryName(analysisTemplateZipPath), Path.GetFileNameWithoutExtension(analysisTemplateZipPath) + Path.GetExtension(entry.Name));
-                            if (File.Exists(analysisTemplateZipPath))
+                            File.Delete(protocolFilePath);
+                            protocolFilePath = Path.Combine(Path.GetDirectoryName(protocolFilePath), Path.GetFileNameWithoutExtension(protocolFilePath) + Path.GetExtension(entry.Name));
+                            if (File.Exists(protocolFilePath))
                             {
-                                File.Delete(analysisTemplateZipPath);
+                                File.Delete(protocolFilePath);
                             }
                         }
-                        using (FileStream str = File.Open(analysisTemplateZipPath, FileMode.OpenOrCreate, FileAccess.Write))
+                        using (FileStream str = File.Open(protocolFilePath, FileMode.OpenOrCreate, FileAccess.Write))
                         {
                             int numRead;
                             // Read on ZipInputStream returns 0 at the end of the current entry, so
@@ -835,16 +835,16 @@ namespace Cfx96
                     ZipEntry entry2 = stream.GetNextEntry();
                     if (entry2 != null)
                     {
-                        if (File.Exists(analisysRunProtocolZipPath))
+                        if (File.Exists(plateSetupFilePath))
                         {
-                            File.Delete(analisysRunProtocolZipPath);
-                            analisysRunProtocolZipPath = Path.Combine(Path.GetDirectoryName(analisysRunProtocolZipPath), Path.GetFileNameWithoutExtension(analisysRunProtocolZipPath) + Path.GetExtension(entry2.Name));
-                            if (File.Exists(analisysRunProtocolZipPath))
+                            File.Delete(plateSetupFilePath);
+                            plateSetupFilePath = Path.Combine(Path.GetDirectoryName(plateSetupFilePath), Path.GetFileNameWithoutExtension(plateSetupFilePath) + Path.GetExtension(entry2.Name));
+                            if (File.Exists(plateSetupFilePath))
                             {
-                                File.Delete(analisysRunProtocolZipPath);
+                                File.Delete(plateSetupFilePath);
                             }
                         }
-                        using (FileStream str = File.Open(analisysRunProtocolZipPath, FileMode.OpenOrCreate, FileAccess.Write))
+                        using (FileStream str = File.Open(plateSetupFilePath, FileMode.OpenOrCreate, FileAccess.Write))
                         {
                             int numRead;
                             while ((numRead = stream.Read(buffer, 0, buffer.Length)) > 0)
@@ -860,7 +860,7 @@ namespace Cfx96
                 try
                 {
                     _currentRun = plateInfo;
-                    jobId = Loader.StartRun(plateInfo, analysisTemplateZipPath, analisysRunProtocolZipPath, pathToResults);
+                    jobId = Loader.StartRun(plateInfo, protocolFilePath, plateSetupFilePath, pathToResults);
                     // Null from the loader means the run started. An empty string means the device
                     // is busy or in emulation, and the run is reported as finished. Any other text
                     // is an error message shown to the user.
@@ -906,8 +906,8 @@ namespace Cfx96
             {
                 // Temporary files are removed on every exit path, including early returns and
                 // exceptions.
-                if (!string.IsNullOrEmpty(analysisTemplateZipPath) && File.Exists(analysisTemplateZipPath)) File.Delete(analysisTemplateZipPath);
-                if (!string.IsNullOrEmpty(analisysRunProtocolZipPath) && File.Exists(analisysRunProtocolZipPath)) File.Delete(analisysRunProtocolZipPath);    
+                if (!string.IsNullOrEmpty(protocolFilePath) && File.Exists(protocolFilePath)) File.Delete(protocolFilePath);
+                if (!string.IsNullOrEmpty(plateSetupFilePath) && File.Exists(plateSetupFilePath)) File.Delete(plateSetupFilePath);    
             }
         }
 
