@@ -721,11 +721,11 @@ namespace Cfx96
             // словарь позиций прогона и информации о точке прогона
             Dictionary<int, PointInfo> pointDictionary = new Dictionary<int, PointInfo>();
 
-            foreach (var o in data.Fluors)
+            foreach (var fluorData in data.Fluors)
             {
-                foreach (var w in o.Samples)
+                foreach (var sampleData in fluorData.Samples)
                 {
-                int position = w.PlateIndex + 1;
+                int position = sampleData.PlateIndex + 1;
                 // A sample appears once per fluor, so the same well turns up in several fluors.
                 // Only the first one seen creates the point.
                 if (!pointDictionary.ContainsKey(position))
@@ -733,21 +733,21 @@ namespace Cfx96
                     // Builds the well name from the zero-based index, row-major. With 12 columns,
                     // index 13 gives row 13 / 12 = 1, so 'B', and column 13 % 12 + 1 = 2, so "B2".
                     // ColumnCount must be above zero here.
-                    char row = (char)(w.PlateIndex / info.ColumnCount + 'A');
-                    string column = ((w.PlateIndex % info.ColumnCount) + 1).ToString();
+                    char row = (char)(sampleData.PlateIndex / info.ColumnCount + 'A');
+                    string column = ((sampleData.PlateIndex % info.ColumnCount) + 1).ToString();
 
                     PointInfo point = new PointInfo()
                     {
-                        Name = w.SampleId,
+                        Name = sampleData.SampleId,
                         Position = position,
-                        Color = w.Color,
+                        Color = sampleData.Color,
                         PositionName = string.Format("{0}{1}",row,column)
                     };
 
                     pointDictionary.Add(position, point);
 
                     // Устанавливаем для пробирки соответствующий тип точки прогона
-                    switch (w.SampleType)
+                    switch (sampleData.SampleType)
                     {
                         case PlateSetupConventions.SampleType.QuantitationStandard:
                         case PlateSetupConventions.SampleType.Standard:
