@@ -257,9 +257,7 @@ namespace Cfx96
                             foreach (PointInfo point in info.Points)
                             {
                                 // Ищем данные по конкретному каналу
-                                BioRadCfx96FluorExperimentData fluorData = null;
-
-                                fluorData = data.Fluors.FirstOrDefault(o => o.FluorName == channelSettings.ChannelName);
+                                BioRadCfx96FluorExperimentData fluorData = data.Fluors.FirstOrDefault(o => o.FluorName == channelSettings.ChannelName);
 
                                 BioRadCfx96SampleExperimentData experimentData = fluorData == null ? null :
                                     fluorData.Samples.FirstOrDefault(o => o.PlateIndex == point.Position - 1);
@@ -385,9 +383,8 @@ namespace Cfx96
 
         public override RunInfo CreateRunInfo(int rotorIndex)
         {
-            PlateRunInfo result = new PlateRunInfo()     
+            return new PlateRunInfo()
             { ColumnCount = Units[rotorIndex].ColumnCount, RowCount = Units[rotorIndex].RowCount };
-            return result;
         }
 
         public override void CreateSourceData(string dataFolderPath, string taskResultsFilePath)
