@@ -257,9 +257,7 @@ namespace Cfx96
                             foreach (PointInfo point in info.Points)
                             {
                                 // Ищем данные по конкретному каналу
-                                BioRadCfx96FluorExperimentData fluorData = null;
-
-                                fluorData = data.Fluors.FirstOrDefault(o => o.FluorName == channelSettings.ChannelName);
+                                BioRadCfx96FluorExperimentData fluorData = data.Fluors.FirstOrDefault(o => o.FluorName == channelSettings.ChannelName);
 
                                 BioRadCfx96SampleExperimentData experimentData = fluorData == null ? null :
                                     fluorData.Samples.FirstOrDefault(o => o.PlateIndex == point.Position - 1);
@@ -385,9 +383,8 @@ namespace Cfx96
 
         public override RunInfo CreateRunInfo(int rotorIndex)
         {
-            PlateRunInfo result = new PlateRunInfo()     
+            return new PlateRunInfo()
             { ColumnCount = Units[rotorIndex].ColumnCount, RowCount = Units[rotorIndex].RowCount };
-            return result;
         }
 
         public override void CreateSourceData(string dataFolderPath, string taskResultsFilePath)
@@ -721,11 +718,11 @@ namespace Cfx96
             // словарь позиций прогона и информации о точке прогона
             Dictionary<int, PointInfo> pointDictionary = new Dictionary<int, PointInfo>();
 
-            foreach (var o in data.Fluors)
+            foreach (var fluorData in data.Fluors)
             {
-                foreach (var w in o.Samples)
+                foreach (var sampleData in fluorData.Samples)
                 {
-                int position = w.PlateIndex + 1;
+                int position = sampleData.PlateIndex + 1;
                 // A sample appears once per fluor, so the same well turns up in several fluors.
                 // Only the first one seen creates the point.
                 if (!pointDictionary.ContainsKey(position))
@@ -733,21 +730,21 @@ namespace Cfx96
                     // Builds the well name from the zero-based index, row-major. With 12 columns,
                     // index 13 gives row 13 / 12 = 1, so 'B', and column 13 % 12 + 1 = 2, so "B2".
                     // ColumnCount must be above zero here.
-                    char row = (char)(w.PlateIndex / info.ColumnCount + 'A');
-                    string column = ((w.PlateIndex % info.ColumnCount) + 1).ToString();
+                    char row = (char)(sampleData.PlateIndex / info.ColumnCount + 'A');
+                    string column = ((sampleData.PlateIndex % info.ColumnCount) + 1).ToString();
 
                     PointInfo point = new PointInfo()
                     {
-                        Name = w.SampleId,
+                        Name = sampleData.SampleId,
                         Position = position,
-                        Color = w.Color,
+                        Color = sampleData.Color,
                         PositionName = string.Format("{0}{1}",row,column)
                     };
 
                     pointDictionary.Add(position, point);
 
                     // Устанавливаем для пробирки соответствующий тип точки прогона
-                    switch (w.SampleType)
+                    switch (sampleData.SampleType)
                     {
                         case PlateSetupConventions.SampleType.QuantitationStandard:
                         case PlateSetupConventions.SampleType.Standard:
@@ -784,8 +781,8 @@ namespace Cfx96
                 MessageDialog.ShowError(Messages.DeviceNotConnected);
                 return false;
             }
-            string analysisTemplateZipPath = null;
-            string analisysRunProtocolZipPath = null;
+            string protocolFilePath = null;
+            string plateSetupFilePath = null;
 
             try
             {
@@ -798,30 +795,30 @@ namespace Cfx96
                 // GetTempFileName creates an empty file, so the Exists check below is true. The
                 // file is then deleted and the path rebuilt so it carries the extension of the zip
                 // entry.
-                analysisTemplateZipPath = Path.GetTempFileName();
-                analisysRunProtocolZipPath = Path.GetTempFileName();
+                protocolFilePath = Path.GetTempFileName();
+                plateSetupFilePath = Path.GetTempFileName();
 
                 // extract *.zip:
                 using (FileStream fs = File.Open(analisysTemplatePath, FileMode.Open, FileAccess.Read))
                 using (ZipInputStream stream = new ZipInputStream(fs))
                 {
                     byte[] buffer = new byte[1024];
-                    // The first entry in the archive is taken as the analysis template and the
-                    // second as the run protocol, so their order inside the zip matters. Further
+                    // The first entry in the archive is taken as the protocol and the second as
+                    // the plate setup, so their order inside the zip matters. Further
                     // entries are ignored.
                     ZipEntry entry = stream.GetNextEntry();
                     if (entry != null)
                     {
-                        if (File.Exists(analysisTemplateZipPath))
+                        if (File.Exists(protocolFilePath))
                         {
-                            File.Delete(analysisTemplateZipPath);
-                            analysisTemplateZipPath = Path.Combine(Path.GetDirectoryName(analysisTemplateZipPath), Path.GetFileNameWithoutExtension(analysisTemplateZipPath) + Path.GetExtension(entry.Name));
-                            if (File.Exists(analysisTemplateZipPath))
+                            File.Delete(protocolFilePath);
+                            protocolFilePath = Path.Combine(Path.GetDirectoryName(protocolFilePath), Path.GetFileNameWithoutExtension(protocolFilePath) + Path.GetExtension(entry.Name));
+                            if (File.Exists(protocolFilePath))
                             {
-                                File.Delete(analysisTemplateZipPath);
+                                File.Delete(protocolFilePath);
                             }
                         }
-                        using (FileStream str = File.Open(analysisTemplateZipPath, FileMode.OpenOrCreate, FileAccess.Write))
+                        using (FileStream str = File.Open(protocolFilePath, FileMode.OpenOrCreate, FileAccess.Write))
                         {
                             int numRead;
                             // Read on ZipInputStream returns 0 at the end of the current entry, so
@@ -835,16 +832,16 @@ namespace Cfx96
                     ZipEntry entry2 = stream.GetNextEntry();
                     if (entry2 != null)
                     {
-                        if (File.Exists(analisysRunProtocolZipPath))
+                        if (File.Exists(plateSetupFilePath))
                         {
-                            File.Delete(analisysRunProtocolZipPath);
-                            analisysRunProtocolZipPath = Path.Combine(Path.GetDirectoryName(analisysRunProtocolZipPath), Path.GetFileNameWithoutExtension(analisysRunProtocolZipPath) + Path.GetExtension(entry2.Name));
-                            if (File.Exists(analisysRunProtocolZipPath))
+                            File.Delete(plateSetupFilePath);
+                            plateSetupFilePath = Path.Combine(Path.GetDirectoryName(plateSetupFilePath), Path.GetFileNameWithoutExtension(plateSetupFilePath) + Path.GetExtension(entry2.Name));
+                            if (File.Exists(plateSetupFilePath))
                             {
-                                File.Delete(analisysRunProtocolZipPath);
+                                File.Delete(plateSetupFilePath);
                             }
                         }
-                        using (FileStream str = File.Open(analisysRunProtocolZipPath, FileMode.OpenOrCreate, FileAccess.Write))
+                        using (FileStream str = File.Open(plateSetupFilePath, FileMode.OpenOrCreate, FileAccess.Write))
                         {
                             int numRead;
                             while ((numRead = stream.Read(buffer, 0, buffer.Length)) > 0)
@@ -860,7 +857,7 @@ namespace Cfx96
                 try
                 {
                     _currentRun = plateInfo;
-                    jobId = Loader.StartRun(plateInfo, analysisTemplateZipPath, analisysRunProtocolZipPath, pathToResults);
+                    jobId = Loader.StartRun(plateInfo, protocolFilePath, plateSetupFilePath, pathToResults);
                     // Null from the loader means the run started. An empty string means the device
                     // is busy or in emulation, and the run is reported as finished. Any other text
                     // is an error message shown to the user.
@@ -906,8 +903,8 @@ namespace Cfx96
             {
                 // Temporary files are removed on every exit path, including early returns and
                 // exceptions.
-                if (!string.IsNullOrEmpty(analysisTemplateZipPath) && File.Exists(analysisTemplateZipPath)) File.Delete(analysisTemplateZipPath);
-                if (!string.IsNullOrEmpty(analisysRunProtocolZipPath) && File.Exists(analisysRunProtocolZipPath)) File.Delete(analisysRunProtocolZipPath);    
+                if (!string.IsNullOrEmpty(protocolFilePath) && File.Exists(protocolFilePath)) File.Delete(protocolFilePath);
+                if (!string.IsNullOrEmpty(plateSetupFilePath) && File.Exists(plateSetupFilePath)) File.Delete(plateSetupFilePath);    
             }
         }
 
