@@ -68,8 +68,8 @@ namespace Epl2Printer
             stringBldr.AppendLine(START_NEW_PRINT_JOB);
             // Each element is cast to IZebraElement, so an element that does not implement it
             // throws InvalidCastException.
-            foreach (IZebraElement zbLe in builder.GetElements(height, width))
-                stringBldr.AppendLine(zbLe.ToZebraInstruction());
+            foreach (IZebraElement element in builder.GetElements(height, width))
+                stringBldr.AppendLine(element.ToZebraInstruction());
             // The print command must come last; elements appended after it would not appear on
             // this label.
             stringBldr.AppendLine(PRINT_ONE_COPY);
