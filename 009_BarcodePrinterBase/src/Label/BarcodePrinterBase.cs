@@ -556,7 +556,7 @@ namespace BarcodePrinterBase.Label
         /// </summary>
         public enum AlfabetCode
         {
-            Latin9 = 8
+            EightBitData = 8
         }
     }
 }
