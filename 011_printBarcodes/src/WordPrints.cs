@@ -54,9 +54,9 @@ namespace printBarcodes
 
                 object missing = Type.Missing;
                 object isTemplate = false;
-                object newTemplate = WdDocumentType.wdTypeDocument;
+                object documentType = WdDocumentType.wdTypeDocument;
                 object visible = true;
-                Microsoft.Office.Interop.Word.Document docWord = appWord.Documents.Add(ref missing, ref isTemplate, ref newTemplate, ref visible);
+                Microsoft.Office.Interop.Word.Document docWord = appWord.Documents.Add(ref missing, ref isTemplate, ref documentType, ref visible);
 
                 object start = 0;
                 object end = null;
