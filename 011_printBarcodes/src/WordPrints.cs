@@ -59,7 +59,7 @@ namespace printBarcodes
                 Microsoft.Office.Interop.Word.Document docWord = appWord.Documents.Add(ref missing, ref isTemplate, ref documentType, ref visible);
 
                 object start = 0;
-                object end = null;
+                object defaultTableBehavior = null;
                 // A collapsed range at position 0; every later step moves this one range by
                 // explicit character offsets.
                 Microsoft.Office.Interop.Word.Range rngWordDoc = docWord.Range(ref start, ref start);
@@ -155,7 +155,7 @@ namespace printBarcodes
 
                 // One row per key/value pair; if valuesToPrint is empty, Word rejects a zero-row
                 // table and the call throws.
-                Microsoft.Office.Interop.Word.Table tblWord = docWord.Tables.Add(rngWordDoc, valuesToPrint.Count, 2, ref end, ref typeTable);
+                Microsoft.Office.Interop.Word.Table tblWord = docWord.Tables.Add(rngWordDoc, valuesToPrint.Count, 2, ref defaultTableBehavior, ref typeTable);
                 tblWord.Borders.Enable = 1;
                 tblWord.Borders.OutsideLineStyle = WdLineStyle.wdLineStyleSingle;
                 tblWord.Columns[2].SetWidth(70, WdRulerStyle.wdAdjustNone);
@@ -193,7 +193,7 @@ namespace printBarcodes
 
                 // Rows alternate: even indexes are barcodes, odd ones their captions, so the list
                 // must be ordered barcode, caption, barcode, caption.
-                tblWord = docWord.Tables.Add(rngWordDoc, barcodes.Count, 1, ref end, ref typeTable);
+                tblWord = docWord.Tables.Add(rngWordDoc, barcodes.Count, 1, ref defaultTableBehavior, ref typeTable);
                 tblWord.Borders.Enable = 0;
                 tblWord.Borders.OutsideLineStyle = WdLineStyle.wdLineStyleNone;
 
