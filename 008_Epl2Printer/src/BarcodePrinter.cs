@@ -47,7 +47,7 @@ namespace Epl2Printer
             {
                 // Sends the character-set command once per initialization, ahead of any label, so
                 // that text sent later is read with that code page.
-                printer.Print(string.Format("I{0},{1},{2}", (int)BarcodePrinterBase.Label.Codes.AlfabetCode.Latin9, "C", "001"));
+                printer.Print(string.Format("I{0},{1},{2}", (int)BarcodePrinterBase.Label.Codes.AlfabetCode.EightBitData, "C", "001"));
                 return true;
             }
             else
@@ -68,8 +68,8 @@ namespace Epl2Printer
             stringBldr.AppendLine(START_NEW_PRINT_JOB);
             // Each element is cast to IZebraElement, so an element that does not implement it
             // throws InvalidCastException.
-            foreach (IZebraElement zbLe in builder.GetElements(height, width))
-                stringBldr.AppendLine(zbLe.ToZebraInstruction());
+            foreach (IZebraElement element in builder.GetElements(height, width))
+                stringBldr.AppendLine(element.ToZebraInstruction());
             // The print command must come last; elements appended after it would not appear on
             // this label.
             stringBldr.AppendLine(PRINT_ONE_COPY);
