@@ -47,7 +47,7 @@ namespace Epl2Printer
             {
                 // Sends the character-set command once per initialization, ahead of any label, so
                 // that text sent later is read with that code page.
-                printer.Print(string.Format("I{0},{1},{2}", (int)BarcodePrinterBase.Label.Codes.AlfabetCode.EightBitData, "C", "001"));
+                printer.Print(string.Format("I{0},{1},{2}", (int)BarcodePrinterBase.Label.Codes.AlfabetCode.Latin9, "C", "001"));
                 return true;
             }
             else

@@ -556,7 +556,7 @@ namespace BarcodePrinterBase.Label
         /// </summary>
         public enum AlfabetCode
         {
-            EightBitData = 8
+            Latin9 = 8
         }
     }
 }
