@@ -11,7 +11,7 @@ namespace RGProject
 	[ComImport]
 	[Guid("1cf44d03-49ad-43f3-9fdd-8ee875c2c0f1")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-	[TypeLibType(4240)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface __clsApplication
 	{
 		/// <summary>
@@ -59,7 +59,7 @@ namespace RGProject
 	/// </summary>
 	[ComImport]
 	[Guid("aea6a3f9-db32-4eb8-ac70-8b283cf4594e")]
-	[TypeLibType(4304)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface _clsApplication
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(1610809386)]
@@ -124,7 +124,7 @@ namespace RGProject
 
 	[ComImport]
 	[Guid("b93a4c9e-71d0-4e84-866f-d7a3dab82381")]
-	[TypeLibType(4304)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface _clsAutomation
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(1610809346)]
@@ -146,7 +146,7 @@ namespace RGProject
 
 	[ComImport]
 	[Guid("1EA7740B-C696-4BE5-B125-571A44889401")]
-	[TypeLibType(4304)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface _clsDataTableHeadings
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(1610809344)]
@@ -175,7 +175,7 @@ namespace RGProject
 
 	[ComImport]
 	[Guid("317c161d-7ba7-4262-805c-cf32c18c7de5")]
-	[TypeLibType(4304)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface _clsFilenameProvider
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(1610809344)]
@@ -188,7 +188,7 @@ namespace RGProject
 
 	[ComImport]
 	[Guid("ba934ca0-20b3-410a-b7c8-e59fafac822e")]
-	[TypeLibType(4304)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface _clsIRepResourceProvider
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(1610809344)]
@@ -198,7 +198,7 @@ namespace RGProject
 
 	[ComImport]
 	[Guid("77a7ef71-8845-42a2-83b3-7145ee775740")]
-	[TypeLibType(4304)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface _clsIResponder
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(1610809345)]
@@ -216,7 +216,7 @@ namespace RGProject
 
 	[ComImport]
 	[Guid("6541577d-f56e-497c-8f0a-fa39e3535651")]
-	[TypeLibType(4304)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface _clsLoader
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(1610809345)]
@@ -225,7 +225,7 @@ namespace RGProject
 
 	[ComImport]
 	[Guid("1007AEF1-4CC1-4509-A322-F55094A31DA6")]
-	[TypeLibType(4304)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface _clsOpticsConfiguration
 	{
 		/// <summary>
@@ -246,7 +246,7 @@ namespace RGProject
 
 	[ComImport]
 	[Guid("72b134d6-f156-495a-abda-648f9aafcd1c")]
-	[TypeLibType(4304)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface _clsRegressionTest
 	{
 		/// <summary>
@@ -280,7 +280,7 @@ namespace RGProject
 
 	[ComImport]
 	[Guid("2063b52a-2cb6-4faa-a63d-5fb5ffe08daf")]
-	[TypeLibType(4304)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface _clsSplineFilter
 	{
 		/// <summary>
@@ -306,7 +306,7 @@ namespace RGProject
 
 	[ComImport]
 	[Guid("d920ec0e-afd8-4af5-affc-94b82a589166")]
-	[TypeLibType(4304)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface _clsTempCalPoints
 	{
 		/// <summary>

@@ -5,10 +5,10 @@ namespace RGProject
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// The flag value 4304 combines Hidden, Dual, Nonextensible and Dispatchable. Calls therefore
+    /// The flags make the interface hidden, dual, nonextensible and dispatchable. Calls therefore
     /// go through the vtable, and DispIds are kept for late binding.
     /// </summary>
-    [ComImport, Guid("6DF72EE8-E9DD-482B-A8EF-200D366A64FC"), TypeLibType((short) 4304)]
+    [ComImport, Guid("6DF72EE8-E9DD-482B-A8EF-200D366A64FC"), TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface _clsCycleSelectionRegion
     {
         /// <summary>
@@ -21,7 +21,7 @@ namespace RGProject
         bool WithinRange([In] double Value);
     }
 
-    [ComImport, TypeLibType((short) 4304), Guid("8F143448-688D-43B8-80C1-935292506C37")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable), Guid("8F143448-688D-43B8-80C1-935292506C37")]
     public interface _clsIntervalHalver
     {
         /// <summary>
@@ -44,10 +44,10 @@ namespace RGProject
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// The flag value 2 marks the coclass as creatable. ClassInterfaceType.None exposes only the
+    /// FCanCreate marks the coclass as creatable. ClassInterfaceType.None exposes only the
     /// listed interfaces.
     /// </summary>
-    [ComImport, ClassInterface(ClassInterfaceType.None), TypeLibType((short) 2), Guid("48210A57-E11C-4E78-80CF-67191AC04C68")]
+    [ComImport, ClassInterface(ClassInterfaceType.None), TypeLibType(TypeLibTypeFlags.FCanCreate), Guid("48210A57-E11C-4E78-80CF-67191AC04C68")]
     public class clsCycleSelectionRegionClass : _clsCycleSelectionRegion, clsCycleSelectionRegion
     {
         /// <summary>
@@ -60,7 +60,7 @@ namespace RGProject
         public virtual extern bool WithinRange([In] double Value);
     }
 
-    [ComImport, TypeLibType((short) 2), ClassInterface(ClassInterfaceType.None), Guid("32B970DA-C5AC-4F37-AFEE-142A3AAAA803")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FCanCreate), ClassInterface(ClassInterfaceType.None), Guid("32B970DA-C5AC-4F37-AFEE-142A3AAAA803")]
     public class clsIntervalHalverClass : _clsIntervalHalver, clsIntervalHalver
     {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(0x60080005)]

@@ -8,7 +8,7 @@ namespace RGProject
     /// Runtime-callable wrapper for the COM coclass with this GUID; every member is implemented by
     /// the COM object, so signatures and DispIds must match its type library.
     /// </summary>
-    [ComImport, Guid("765D5CE9-E54C-4012-9550-D4C587177EAB"), TypeLibType(2), ClassInterface(ClassInterfaceType.None)]
+    [ComImport, Guid("765D5CE9-E54C-4012-9550-D4C587177EAB"), TypeLibType(TypeLibTypeFlags.FCanCreate), ClassInterface(ClassInterfaceType.None)]
     public class clsDataTableHeadingsClass : _clsDataTableHeadings, clsDataTableHeadings
     {
         /// <summary>

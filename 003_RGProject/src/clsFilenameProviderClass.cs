@@ -8,7 +8,7 @@ namespace RGProject
     /// Wrapper for the COM filename provider; the members run in the COM object, not in managed
     /// code.
     /// </summary>
-    [ComImport, ClassInterface(ClassInterfaceType.None), Guid("8E4499C6-0DA3-4BD1-8FA1-4A4A2F467988"), TypeLibType(2)]
+    [ComImport, ClassInterface(ClassInterfaceType.None), Guid("8E4499C6-0DA3-4BD1-8FA1-4A4A2F467988"), TypeLibType(TypeLibTypeFlags.FCanCreate)]
     public class clsFilenameProviderClass : _clsFilenameProvider, clsFilenameProvider
     {
         /// <summary>

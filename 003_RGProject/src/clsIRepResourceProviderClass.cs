@@ -8,7 +8,7 @@ namespace RGProject
     /// <summary>
     /// Wrapper for the COM resource provider, which turns a path into a FarEdgeLibrary XML object.
     /// </summary>
-    [ComImport, ClassInterface(ClassInterfaceType.None), Guid("AC8BC4DB-9DB9-4CB6-B80D-F63C5FF2FD2A"), TypeLibType(2)]
+    [ComImport, ClassInterface(ClassInterfaceType.None), Guid("AC8BC4DB-9DB9-4CB6-B80D-F63C5FF2FD2A"), TypeLibType(TypeLibTypeFlags.FCanCreate)]
     public class clsIRepResourceProviderClass : _clsIRepResourceProvider, clsIRepResourceProvider
     {
         /// <summary>

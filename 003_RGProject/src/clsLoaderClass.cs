@@ -7,7 +7,7 @@ namespace RGProject
     /// <summary>
     /// Wrapper for the COM loader class; this wrapper exposes only its running-state check.
     /// </summary>
-    [ComImport, Guid("EE8105CD-B824-43D6-9753-776221EE3981"), TypeLibType(2), ClassInterface(ClassInterfaceType.None)]
+    [ComImport, Guid("EE8105CD-B824-43D6-9753-776221EE3981"), TypeLibType(TypeLibTypeFlags.FCanCreate), ClassInterface(ClassInterfaceType.None)]
     public class clsLoaderClass : _clsLoader, clsLoader
     {
         /// <summary>

@@ -8,7 +8,7 @@ namespace RGProject
     /// Wrapper for the COM optics configuration, which holds an integer optics value and LED
     /// queries.
     /// </summary>
-    [ComImport, Guid("17F8497E-77D6-49F8-943D-B3A5C5F33F6A"), TypeLibType(2), ClassInterface(ClassInterfaceType.None)]
+    [ComImport, Guid("17F8497E-77D6-49F8-943D-B3A5C5F33F6A"), TypeLibType(TypeLibTypeFlags.FCanCreate), ClassInterface(ClassInterfaceType.None)]
     public class clsOpticsConfigurationClass : _clsOpticsConfiguration, clsOpticsConfiguration
     {
         /// <summary>

@@ -8,7 +8,7 @@ namespace RGProject
     /// <summary>
     /// Wrapper for the COM spline filter, which maps input values to outputs and back.
     /// </summary>
-    [ComImport, ClassInterface(ClassInterfaceType.None), Guid("DDB2A22A-970D-4992-A19E-8801F4A85AA5"), TypeLibType(2)]
+    [ComImport, ClassInterface(ClassInterfaceType.None), Guid("DDB2A22A-970D-4992-A19E-8801F4A85AA5"), TypeLibType(TypeLibTypeFlags.FCanCreate)]
     public class clsSplineFilterClass : _clsSplineFilter, clsSplineFilter
     {
         /// <summary>

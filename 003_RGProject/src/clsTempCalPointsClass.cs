@@ -8,7 +8,7 @@ namespace RGProject
     /// Wrapper for the COM temperature calibration points, which hold set values and applied
     /// values.
     /// </summary>
-    [ComImport, TypeLibType(2), Guid("B9B2618B-F8C5-4991-B76C-0C7D439210A4"), ClassInterface(ClassInterfaceType.None)]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FCanCreate), Guid("B9B2618B-F8C5-4991-B76C-0C7D439210A4"), ClassInterface(ClassInterfaceType.None)]
     public class clsTempCalPointsClass : _clsTempCalPoints, clsTempCalPoints
     {
         /// <summary>
