@@ -34,7 +34,7 @@ namespace RGProject {
                         192,
                         241});
             m_ConnectionPointContainer.FindConnectionPoint(ref corGuid, out pLocalConnectionPoint);
-            m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(pLocalConnectionPoint));
+            m_ConnectionPoint = pLocalConnectionPoint;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
