@@ -10,7 +10,7 @@ namespace CHILKATXMLLib {
     /// </summary>
     [ComImportAttribute()]
     [GuidAttribute("CE2E4226-494A-4DB2-9B45-7C8586CC01A3")]
-    [TypeLibTypeAttribute(((short)(2)))]
+    [TypeLibTypeAttribute(TypeLibTypeFlags.FCanCreate)]
     [ClassInterfaceAttribute(ClassInterfaceType.None)]
     [ComSourceInterfacesAttribute("CHILKATXMLLib._IChilkatXmlEvents\0\0")]
     public class ChilkatXmlClass : IChilkatXml, ChilkatXml, _IChilkatXmlEvents_Event {
