@@ -62,8 +62,8 @@ internal sealed partial class _IChilkatXmlEvents_EventProvider : _IChilkatXmlEve
             185
         };
         eventsGuid = new(guidBytes);
-        m_ConnectionPointContainer!.FindConnectionPoint(ref eventsGuid, out connectionPoint);
-        m_ConnectionPoint = (IConnectionPoint)connectionPoint;
+        m_ConnectionPointContainer.FindConnectionPoint(ref eventsGuid, out connectionPoint);
+        m_ConnectionPoint = connectionPoint;
         m_aEventSinkHelpers = [];
     }
 
@@ -86,7 +86,7 @@ internal sealed partial class _IChilkatXmlEvents_EventProvider : _IChilkatXmlEve
             // Events that arrive before this assignment reach a sink with no delegate and are
             // ignored.
             sinkHelper.m_ParsePercentDoneDelegate = handler;
-            m_aEventSinkHelpers!.Add(sinkHelper);
+            m_aEventSinkHelpers.Add(sinkHelper);
         }
     }
 
@@ -113,7 +113,7 @@ internal sealed partial class _IChilkatXmlEvents_EventProvider : _IChilkatXmlEve
                 if (sinkHelper.m_ParsePercentDoneDelegate != null && sinkHelper.m_ParsePercentDoneDelegate.Equals(handler))
                 {
                     m_aEventSinkHelpers.RemoveAt(index);
-                    m_ConnectionPoint!.Unadvise(sinkHelper.m_dwCookie);
+                    m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
                     // count was read before RemoveAt, so more than one means other sinks are still
                     // advised. Only the last removal releases the connection point and clears the
                     // list, so the next add runs Init again.
