@@ -40,9 +40,7 @@ internal sealed partial class _IChilkatXmlEvents_EventProvider : _IChilkatXmlEve
     private void Init()
     {
         IConnectionPoint connectionPoint = null;
-        byte[] guidBytes;
-        Guid eventsGuid;
-        guidBytes = new byte[16]
+        Guid eventsGuid = new(new byte[16]
         {
             44,
             3,
@@ -60,8 +58,7 @@ internal sealed partial class _IChilkatXmlEvents_EventProvider : _IChilkatXmlEve
             181,
             192,
             185
-        };
-        eventsGuid = new(guidBytes);
+        });
         m_ConnectionPointContainer.FindConnectionPoint(ref eventsGuid, out connectionPoint);
         m_ConnectionPoint = connectionPoint;
         m_aEventSinkHelpers = [];
