@@ -18,7 +18,6 @@ public sealed class _IChilkatXmlEvents_SinkHelper : _IChilkatXmlEvents
         if (m_ParsePercentDoneDelegate != null)
         {
             m_ParsePercentDoneDelegate(percent);
-            return;
         }
     }
 
