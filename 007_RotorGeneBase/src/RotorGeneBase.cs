@@ -475,10 +475,10 @@ namespace RotorGeneBase
                 {
                     // Ct curves are keyed by analysis name and matched exactly to a channel name
                     // after extraction.
-                    string analisysName = GetChannelNameFromAnalisysName(curveCt.Key);
+                    string channelName = GetChannelNameFromAnalisysName(curveCt.Key);
                     foreach (DeviceChannel channel in Channels)
                     {
-                        if (analisysName != null && analisysName.Equals(channel.Name))
+                        if (channelName != null && channelName.Equals(channel.Name))
                         {
                             foreach (PointInfo point in run.Points)
                             {

@@ -42,8 +42,8 @@ namespace RotorGeneBase.XmlParsing
             // them. Each ChannelTypeRef element contributes its text, even when that text is
             // empty.
             this.ChannelTypeRefs.Clear();
-            var config = LinqSerilizationUtils.GetElementsByName(acquireTo, "ChannelTypeRef");
-            foreach (var c in config)
+            var channelTypeRefs = LinqSerilizationUtils.GetElementsByName(acquireTo, "ChannelTypeRef");
+            foreach (var c in channelTypeRefs)
             {
                 this.ChannelTypeRefs.Add(c.Value);
             }

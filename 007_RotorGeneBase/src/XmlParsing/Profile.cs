@@ -60,13 +60,13 @@ namespace RotorGeneBase.XmlParsing
                 HoldCycles.Add(holdCycle);
             }
 
-            var cycleOfChannels = LinqSerilizationUtils.GetElementsByName(profile, "Cycle");
+            var cycles = LinqSerilizationUtils.GetElementsByName(profile, "Cycle");
 
-            foreach (var c in cycleOfChannels)
+            foreach (var c in cycles)
             {
-                var chanell = new Cycle();
-                chanell.ReadXml(c);
-                Cycles.Add(chanell);
+                var cycle = new Cycle();
+                cycle.ReadXml(c);
+                Cycles.Add(cycle);
             }
         }
 
@@ -90,11 +90,11 @@ namespace RotorGeneBase.XmlParsing
                 holdCycle.WriteXml(el);
             }
 
-            foreach (Cycle cycles in Cycles)
+            foreach (Cycle cycle in Cycles)
             {
                 var el = new XElement("Cycle");
                 profile.Add(el);
-                cycles.WriteXml(el);
+                cycle.WriteXml(el);
             }
         }
     }

@@ -150,11 +150,11 @@ namespace RotorGeneBase.XmlParsing
             this.ExternalSource = LinqSerilizationUtils.GetElementStringValue(rawChannel, "ExternalSource");
 
             // Each Reading element becomes one Reading, in document order.
-            var cs = LinqSerilizationUtils.GetElementsByName(rawChannel, "Reading");
-            foreach (var c in cs)
+            var readings = LinqSerilizationUtils.GetElementsByName(rawChannel, "Reading");
+            foreach (var r in readings)
             {
                 var reading = new Reading();
-                reading.ReadXml(c);
+                reading.ReadXml(r);
                 this.Readings.Add(reading);
             }
 
