@@ -170,14 +170,12 @@ namespace RotorGeneBase
         {
             // rotorIndex must be a valid index into Units. The unit's Capacity becomes
             // TotalPositionCount.
-            var runInfo = new RunTaskInfo()
+            return new RunTaskInfo()
             {
                 UnitIndex = rotorIndex,
                 TotalPositionCount = Units[rotorIndex].Capacity,
                 DeviceModel = this
             };
-
-            return runInfo;
         }
 
         /// <summary>

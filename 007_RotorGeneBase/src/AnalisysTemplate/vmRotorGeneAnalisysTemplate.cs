@@ -89,7 +89,7 @@ namespace RotorGeneBase.AnalisysTemplate
             }
             catch (Exception ex)
             {
-                var error = new UnknownException(ex);
+                new UnknownException(ex);
             }
         }
     }

@@ -64,8 +64,7 @@ namespace RotorGeneBase.XmlParsing
             // ReadXml skips the trailing empty token.
             foreach (var v in this.Values)
             {
-                double x = v;
-                sb.AppendFormat("{0} ", x.ToString(format));
+                sb.AppendFormat("{0} ", v.ToString(format));
             }
 
             reading.Add(sb.ToString());
