@@ -93,7 +93,7 @@ namespace RotorGeneBase
             // Restarts only when the main process has already exited; otherwise it does nothing.
             if (MainInstance.Process.HasExited)
                 RestartMainInstance(string.Format(RotorGeneBase.Properties.Resources.MainInstanceExitedErrorMessage, RotorGeneModel),
-                    RotorGeneBase.Properties.Resources.String1MainInstanceExitedErrorCaption);
+                    RotorGeneBase.Properties.Resources.MainInstanceExitedErrorCaption);
         }
 
         /// <summary>
