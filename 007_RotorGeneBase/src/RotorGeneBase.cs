@@ -93,7 +93,7 @@ namespace RotorGeneBase
             // Restarts only when the main process has already exited; otherwise it does nothing.
             if (MainInstance.Process.HasExited)
                 RestartMainInstance(string.Format(RotorGeneBase.Properties.Resources.MainInstanceExitedErrorMessage, RotorGeneModel),
-                    RotorGeneBase.Properties.Resources.String1MainInstanceExitedErrorCaption);
+                    RotorGeneBase.Properties.Resources.MainInstanceExitedErrorCaption);
         }
 
         /// <summary>
@@ -170,14 +170,12 @@ namespace RotorGeneBase
         {
             // rotorIndex must be a valid index into Units. The unit's Capacity becomes
             // TotalPositionCount.
-            var runInfo = new RunTaskInfo()
+            return new RunTaskInfo()
             {
                 UnitIndex = rotorIndex,
                 TotalPositionCount = Units[rotorIndex].Capacity,
                 DeviceModel = this
             };
-
-            return runInfo;
         }
 
         /// <summary>
@@ -475,10 +473,10 @@ namespace RotorGeneBase
                 {
                     // Ct curves are keyed by analysis name and matched exactly to a channel name
                     // after extraction.
-                    string analisysName = GetChannelNameFromAnalisysName(curveCt.Key);
+                    string channelName = GetChannelNameFromAnalisysName(curveCt.Key);
                     foreach (DeviceChannel channel in Channels)
                     {
-                        if (analisysName != null && analisysName.Equals(channel.Name))
+                        if (channelName != null && channelName.Equals(channel.Name))
                         {
                             foreach (PointInfo point in run.Points)
                             {
