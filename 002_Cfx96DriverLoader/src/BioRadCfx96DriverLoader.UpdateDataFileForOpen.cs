@@ -7,7 +7,7 @@ using BioRad.PCR.UserControls.Analysis;
 using BioRad.PCR.UserControls.WellCellType;
 
 // Left out of the build: nothing calls UpdateDataFileForOpen, and it needs the vendor editor's view
-// types. Moved here unchanged from BioRadCfx96DriverLoader.cs (region "Update experiment at edit").
+// types.
 namespace Cfx96DriverLoader
 {
     public partial class BioRadCfx96DriverLoader

@@ -12,7 +12,7 @@ namespace Cfx96DriverLoader
     using BioRad.PCR.Data.ExperimentalDataNS;
 
     // Left out of the build: nothing calls the gene-expression and HRM methods, and they need many
-    // more vendor types than the jobs do. Moved here unchanged from BioRadCfx96StandaloneAnalyzeEngine.2.cs.
+    // more vendor types than the rest of the engine.
     public partial class BioRadCfx96StandaloneAnalyzeEngine
     {
         /// <summary>
