@@ -1308,8 +1308,7 @@ namespace Cfx96DriverLoader
                     data2Read.Add("CtDetectionAlgorithm", null);
                     data2Read.Add("IPCRDataArray", null);
                     ListDictionary dataOut = pcrQuant.GetData(data2Read);
-                    var v = dataOut["IPCRDataArray"];
-                    BioRad.PCR.Analysis.IPCRData[] pcrDataArray = v as IPCRData[];
+                    IPCRData[] pcrDataArray = dataOut["IPCRDataArray"] as IPCRData[];
                     if (pcrDataArray != null)
                     {
                         foreach (IPCRData pcrData in pcrDataArray)
