@@ -72,9 +72,9 @@ namespace Cfx96DriverLoader
         /// </summary>
         private BioRadCfx96StandaloneAnalyzeEngine()
         {
-            // Minus one makes WaitOne block with no time limit, so AnalyzeAllData returns only
+            // Timeout.Infinite makes WaitOne block with no time limit, so AnalyzeAllData returns only
             // once the engine signals completion.
-            c_TimeOutPeriod = -1;
+            c_TimeOutPeriod = Timeout.Infinite;
             m_ErrorReportingObjects = new List<ErrorReportingEventArgs>();
         }
 
@@ -104,7 +104,7 @@ namespace Cfx96DriverLoader
         /// </param>
         public BioRadCfx96StandaloneAnalyzeEngine(FileType fileType,object edo, bool useHrm)
         {
-            c_TimeOutPeriod = -1;
+            c_TimeOutPeriod = Timeout.Infinite;
             m_ErrorReportingObjects = new List<ErrorReportingEventArgs>();
             // The callback must exist before any update is queued, since it is what releases the
             // wait in AnalyzeAllData.
