@@ -778,9 +778,9 @@ namespace Cfx96DriverLoader
             _currentExperimentWatcher.StartWatch();
         }
 
-        private void CurrentExperimentWatcherOnNeedLog(string obj)
+        private void CurrentExperimentWatcherOnNeedLog(string message)
         {
-            Log(obj);
+            Log(message);
         }
 
         private void CurrentExperimentMeasureDataChanged(ExperimentWatcher experimentWatcher,
@@ -1499,14 +1499,14 @@ namespace Cfx96DriverLoader
                 {
                     using (StreamReader reader = new StreamReader(resourceStream))
                     {
-                        string stream1;
-                        if ((stream1 = reader.ReadToEnd()) != null)
+                        string text;
+                        if ((text = reader.ReadToEnd()) != null)
                         {
                             using (FileStream stream = File.Open(file, FileMode.Create))
                             {
                                 using (TextWriter writer = new StreamWriter(stream))
                                 {
-                                    writer.WriteLine(stream1);
+                                    writer.WriteLine(text);
                                     writer.Flush();
                                 }
                             }

@@ -132,20 +132,20 @@ namespace Cfx96DriverLoader
         /// When no client handles the prompt, DialogResult.No is returned, so an unanswered
         /// question counts as a refusal.
         /// </summary>
-        private DialogResult driverLoader_NeedMessageShow(string arg1, MessageBoxButtons arg2, MessageBoxIcon arg3)
+        private DialogResult driverLoader_NeedMessageShow(string message, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
             if (NeedMessageShow != null)
             {
-                return NeedMessageShow(arg1, arg2, arg3);
+                return NeedMessageShow(message, buttons, icon);
             }
             return DialogResult.No;
         }
 
-        private void driverLoader_MeasureDataChanged(BioRadCfx96MeasureData obj)
+        private void driverLoader_MeasureDataChanged(BioRadCfx96MeasureData measureData)
         {
             if (MeasureDataChanged != null)
             {
-                MeasureDataChanged(obj);
+                MeasureDataChanged(measureData);
             }
         }
 
@@ -171,11 +171,11 @@ namespace Cfx96DriverLoader
             return false;
         }
 
-        private void driverLoader_RunStatusChanged(BioRadCfx96ExperimentStatusData obj)
+        private void driverLoader_RunStatusChanged(BioRadCfx96ExperimentStatusData statusData)
         {
             if (RunStatusChanged != null)
             {
-                RunStatusChanged(obj);
+                RunStatusChanged(statusData);
             }
         }
 
