@@ -956,16 +956,16 @@ namespace Cfx96DriverLoader
                         arguments.Append('"');
 
                         // Stop flag
-                        string stopflagbytdriver = ApplicationStateData.GetInstance[ApplicationStateData.Setting.doNotStopUsb];
-                        if (string.IsNullOrEmpty(stopflagbytdriver))
+                        string doNotStopUsb = ApplicationStateData.GetInstance[ApplicationStateData.Setting.doNotStopUsb];
+                        if (string.IsNullOrEmpty(doNotStopUsb))
                         {
                             // An empty doNotStopUsb setting is passed as "0".
-                            stopflagbytdriver = "0";
+                            doNotStopUsb = "0";
                         }
                         
                         arguments.Append(' ');
                         arguments.Append('"');
-                        arguments.Append(stopflagbytdriver);
+                        arguments.Append(doNotStopUsb);
                         arguments.Append('"');
 
                         m_FlagshipServer.StartInfo.Arguments = arguments.ToString();
@@ -1100,14 +1100,14 @@ namespace Cfx96DriverLoader
         #region MiniOpticon discovery
         public void MaybeStartMiniOpticonDiscoveryServer()
         {
-            NewEnumerationInfoEventHandler handlerMiniOptock = EnumerationServiceHandler;
+            NewEnumerationInfoEventHandler handlerMiniOpticon = EnumerationServiceHandler;
             string httpMessageHandlerUrl = ApplicationStateData.GetInstance[ApplicationStateData.Setting.MiniOpticonDiscoveryHttpMessageRouterUri].ToString();
             try
             {
                 // The discovery server reports new instruments to the same handler as the flagship
                 // watcher. Construction errors are swallowed, so a missing or unreachable router
                 // leaves discovery off without failing Start.
-                _miniOpticonDiscovery = new DiscoveryServer(httpMessageHandlerUrl, handlerMiniOptock, (o, e) => { });
+                _miniOpticonDiscovery = new DiscoveryServer(httpMessageHandlerUrl, handlerMiniOpticon, (o, e) => { });
 
                 _miniOpticonDiscovery.IsServerRunning.ToString();
             }
