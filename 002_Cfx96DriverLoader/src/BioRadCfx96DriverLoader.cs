@@ -778,9 +778,9 @@ namespace Cfx96DriverLoader
             _currentExperimentWatcher.StartWatch();
         }
 
-        private void CurrentExperimentWatcherOnNeedLog(string obj)
+        private void CurrentExperimentWatcherOnNeedLog(string message)
         {
-            Log(obj);
+            Log(message);
         }
 
         private void CurrentExperimentMeasureDataChanged(ExperimentWatcher experimentWatcher,
@@ -956,16 +956,16 @@ namespace Cfx96DriverLoader
                         arguments.Append('"');
 
                         // Stop flag
-                        string stopflagbytdriver = ApplicationStateData.GetInstance[ApplicationStateData.Setting.doNotStopUsb];
-                        if (string.IsNullOrEmpty(stopflagbytdriver))
+                        string doNotStopUsb = ApplicationStateData.GetInstance[ApplicationStateData.Setting.doNotStopUsb];
+                        if (string.IsNullOrEmpty(doNotStopUsb))
                         {
                             // An empty doNotStopUsb setting is passed as "0".
-                            stopflagbytdriver = "0";
+                            doNotStopUsb = "0";
                         }
                         
                         arguments.Append(' ');
                         arguments.Append('"');
-                        arguments.Append(stopflagbytdriver);
+                        arguments.Append(doNotStopUsb);
                         arguments.Append('"');
 
                         m_FlagshipServer.StartInfo.Arguments = arguments.ToString();
@@ -1100,14 +1100,14 @@ namespace Cfx96DriverLoader
         #region MiniOpticon discovery
         public void MaybeStartMiniOpticonDiscoveryServer()
         {
-            NewEnumerationInfoEventHandler handlerMiniOptock = EnumerationServiceHandler;
+            NewEnumerationInfoEventHandler handlerMiniOpticon = EnumerationServiceHandler;
             string httpMessageHandlerUrl = ApplicationStateData.GetInstance[ApplicationStateData.Setting.MiniOpticonDiscoveryHttpMessageRouterUri].ToString();
             try
             {
                 // The discovery server reports new instruments to the same handler as the flagship
                 // watcher. Construction errors are swallowed, so a missing or unreachable router
                 // leaves discovery off without failing Start.
-                _miniOpticonDiscovery = new DiscoveryServer(httpMessageHandlerUrl, handlerMiniOptock, (o, e) => { });
+                _miniOpticonDiscovery = new DiscoveryServer(httpMessageHandlerUrl, handlerMiniOpticon, (o, e) => { });
 
                 _miniOpticonDiscovery.IsServerRunning.ToString();
             }
@@ -1287,7 +1287,7 @@ namespace Cfx96DriverLoader
                 DataAnalysisEngine dae = LoadDataFile(filePath);
                 // The engine is read as a Hashtable under this key. A missing entry or another
                 // type makes this return null instead of data.
-                PCRQuant pcrQuant = ((Hashtable) dae)["MyPCRQuant1"] as PCRQuant;
+                PCRQuant pcrQuant = dae["MyPCRQuant1"] as PCRQuant;
                 if (pcrQuant != null)
                 {
                     BioRadCfx96ExperimentData data = new BioRadCfx96ExperimentData()
@@ -1307,9 +1307,8 @@ namespace Cfx96DriverLoader
                     data2Read.Clear();
                     data2Read.Add("CtDetectionAlgorithm", null);
                     data2Read.Add("IPCRDataArray", null);
-                    ListDictionary dataOut = (ListDictionary) pcrQuant.GetData(data2Read);
-                    var v = dataOut["IPCRDataArray"];
-                    BioRad.PCR.Analysis.IPCRData[] pcrDataArray = v as IPCRData[];
+                    ListDictionary dataOut = pcrQuant.GetData(data2Read);
+                    IPCRData[] pcrDataArray = dataOut["IPCRDataArray"] as IPCRData[];
                     if (pcrDataArray != null)
                     {
                         foreach (IPCRData pcrData in pcrDataArray)
@@ -1500,14 +1499,14 @@ namespace Cfx96DriverLoader
                 {
                     using (StreamReader reader = new StreamReader(resourceStream))
                     {
-                        string stream1;
-                        if ((stream1 = reader.ReadToEnd()) != null)
+                        string text;
+                        if ((text = reader.ReadToEnd()) != null)
                         {
                             using (FileStream stream = File.Open(file, FileMode.Create))
                             {
                                 using (TextWriter writer = new StreamWriter(stream))
                                 {
-                                    writer.WriteLine(stream1);
+                                    writer.WriteLine(text);
                                     writer.Flush();
                                 }
                             }
