@@ -1287,7 +1287,7 @@ namespace Cfx96DriverLoader
                 DataAnalysisEngine dae = LoadDataFile(filePath);
                 // The engine is read as a Hashtable under this key. A missing entry or another
                 // type makes this return null instead of data.
-                PCRQuant pcrQuant = dae["MyPCRQuant1"] as PCRQuant;
+                PCRQuant pcrQuant = ((Hashtable) dae)["MyPCRQuant1"] as PCRQuant;
                 if (pcrQuant != null)
                 {
                     BioRadCfx96ExperimentData data = new BioRadCfx96ExperimentData()
@@ -1307,7 +1307,7 @@ namespace Cfx96DriverLoader
                     data2Read.Clear();
                     data2Read.Add("CtDetectionAlgorithm", null);
                     data2Read.Add("IPCRDataArray", null);
-                    ListDictionary dataOut = pcrQuant.GetData(data2Read);
+                    ListDictionary dataOut = (ListDictionary) pcrQuant.GetData(data2Read);
                     IPCRData[] pcrDataArray = dataOut["IPCRDataArray"] as IPCRData[];
                     if (pcrDataArray != null)
                     {
