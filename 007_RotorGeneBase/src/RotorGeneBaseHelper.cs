@@ -198,7 +198,7 @@ namespace RotorGeneBase
         {
             // An existing Samples must already hold at least one page, because only page 0 is
             // filled.
-            exp.Rotor = info.UnitIndex + 2;
+            exp.Rotor = (int)info.UnitIndex + 2;
 
             if ( exp.Samples == null )
             {
@@ -268,7 +268,7 @@ namespace RotorGeneBase
                 }
             }
 
-            exp.Rotor = info.UnitIndex + 2;
+            exp.Rotor = (int)info.UnitIndex + 2;
             exp.Samples.IDFormat = 0;
         }
     }
